@@ -58,9 +58,6 @@ public class ListItemObject : ListItem
 			m_prefabToSpawn.m_listItem = this;
 		}
 
-		// Start always unlocks, overriding any Lock applied earlier in Awake of a container.
-		Unlock();
-
 		if( m_prefabToSpawn != null && m_labelVC != null )
 		{
 			if( m_prefabToSpawn.m_VCAmount > 0 )

@@ -41,7 +41,9 @@ public class LoadSaveManager : MonoBehaviour
 	{
 		if( a_gameObject == m_saveBtn.gameObject )
 		{
-
+			string saveGameName = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+			LevelSerializer.SaveGame(saveGameName);
+			AddSaveGameToList(saveGameName);
 		}
 		else
 		if( a_gameObject == m_loadBtn.gameObject )

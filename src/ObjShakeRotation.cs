@@ -71,7 +71,7 @@ public class ObjShakeRotation : MonoBehaviour
 	}
 	
 	
-	void PunchStopped()
+	void PathingEnded()
 	{
 		if(m_loopForever)
 		{

@@ -205,11 +205,13 @@ public class ObjectBase : MonoBehaviour
 
     public virtual void Start()
     {
-		// When a PurchaseController exists, every object starts unlocked. No code here starts the
-		// lock countdown.
+		// Objects of owned packs start unlocked; the others start the lock countdown.
 		if(PurchaseController.Instance)
 		{
-			Unlock ();
+			if(PurchaseController.Instance.IsPurchased(m_packID))
+				Unlock ();
+			else
+				StartLockProcess();
 		}
 		
 		Setup();
@@ -1205,7 +1207,7 @@ public class ObjectBase : MonoBehaviour
         }
     }
 
-    public void ChangeMaterial(Material a_material, bool a_savePreviousMaterial)
+    public void ChangeMaterial(Material a_material, bool a_savePreviousMaterial = true)
     {
         if (a_savePreviousMaterial)
         {

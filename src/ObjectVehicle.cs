@@ -762,7 +762,7 @@ public class ObjectVehicle : ObjectBase
 	/// <summary>
 	/// Unparents the engine source so it survives the vehicle's destruction.
 	/// </summary>
-	public void DetachEngineAudioSource(bool a_stopAudioSource)
+	public void DetachEngineAudioSource(bool a_stopAudioSource = false)
 	{
 		if (m_engineAudioSource)
 		{

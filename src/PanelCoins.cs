@@ -107,10 +107,19 @@ public class PanelCoins : PanelBase
 	}
 
 	/// <summary>
-	/// Kept empty so showing goes through other paths, not the base fade.
+	/// Shows the shop with its packs and the free-coins text as authored.
 	/// </summary>
 	public override void Show()
 	{
+		if (m_vCContainer)
+		{
+			m_vCContainer.gameObject.SetActive(true);
+		}
+		if (m_labelFreeCoins)
+		{
+			m_labelFreeCoins.text = m_labelFreeCoinsOriginalText;
+		}
+		base.Show();
 	}
 
 	public override void Hide(bool a_disableObj = true)

@@ -212,12 +212,15 @@ public class PanelMainMenuCheck : PanelBase
 	}
 
 	/// <summary>
-	/// a_build is dereferenced for every status, so callers must always pass a build, even for
-	/// DELETE_PLAYER.
+	/// Without a build (DELETE_PLAYER) the label shows the message as authored.
 	/// </summary>
 	public void Show(PanelMainMenuCheck.Status a_status, Player a_player = null, Build a_build = null, ListItemPlayer a_currentListItemPlayer = null, ListItemBuild a_currentListItemBuild = null)
 	{
-        if (a_build.IsLocal())
+        if (a_build == null)
+        {
+            m_label.text = m_originalMsg;
+        }
+        else if (a_build.IsLocal())
         {
             m_label.text = "Delete Town \"" + a_build.GetName() + "\"?";
         }

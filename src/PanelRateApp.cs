@@ -104,10 +104,15 @@ public class PanelRateApp : PanelBase
     }
 
     /// <summary>
-    /// Empty override, so the inherited Show does nothing for this panel.
+    /// Counts a game, then shows the panel once enough games were played and the app is not rated.
     /// </summary>
     public override void Show()
     {
+        IncNumOfGamesPlayed();
+        if (!HasBeenRated() && PlayedEnoughGamesForRating())
+        {
+            base.Show();
+        }
     }
 
     public void SetRateOurApp(bool a_rated)
