@@ -199,6 +199,8 @@ public class Commands
 		if (co)
 			o.WriteLine("player: " + (co.GetCurrentPlayer() != null ? co.GetCurrentPlayer().GetName() : "-") + "   town: "
 				+ (co.GetCurrentBuild() != null ? co.GetCurrentBuild().GetName() : "-") + "   coins: " + co.GetCurrency());
+		List<string> off = All<UIButton>().Where(b => !b.isEnabled && !b.GetComponentInParent<ListItem>()).Select(b => b.name).ToList();
+		if (off.Count > 0) o.WriteLine("disabled: " + string.Join(", ", off));
 		Notification n = Notification.Instance;
 		if (n && n.IsShowing() && n.m_label) o.WriteLine("notification: " + n.m_label.text);
 		foreach (UILabel l in All<UILabel>())
@@ -218,7 +220,7 @@ public class Commands
 			Vector3 s = t.localScale;
 			o.WriteLine("object " + ob.name + " pos " + V(t.position) + " rotY " + F(t.eulerAngles.y) + " scale "
 				+ (s.x == s.y && s.y == s.z ? F(s.x) : V(s)) + ScreenAt(cam, t.position) + (ob.IsLocked() ? " [blown up]" : "")
-				+ (ob.GetRigidbody() && !ob.GetRigidbody().isKinematic ? " [physics]" : ""));
+				+ (ob.GetRigidbody() && !ob.GetRigidbody().isKinematic ? " [physics]" : "") + (ob.GetMainLight() && ob.GetMainLight().gameObject.activeInHierarchy ? " [light on]" : ""));
 		}
 		CurvySpline spline = gc.mSpline;
 		if (spline)
@@ -228,7 +230,8 @@ public class Commands
 		}
 		foreach (ObjectVehicle v in All<ObjectVehicle>())
 			o.WriteLine("vehicle " + v.name + " pos " + V(v.transform.position) + " speed " + F(v.GetSpeed()) + ScreenAt(cam, v.transform.position)
-				+ (v.HasCrashed() ? " [crashed]" : "") + (v == gc.GetSelectedVehicle() ? " [selected]" : ""));
+				+ (v.HasCrashed() ? " [crashed]" : "") + (v == gc.GetSelectedVehicle() ? " [selected]" : "")
+				+ (v.GetComponentsInChildren<Light>().Any(h => h.name == "HeadLight" && h.enabled) ? " [headlight on]" : ""));
 		if (WeatherSystem.Instance)
 			o.WriteLine("weather: " + WeatherSystem.Instance.GetWeatherStatus() + ", " + WeatherSystem.Instance.GetTimeOfDayStatus());
 	}

@@ -114,7 +114,7 @@ public static class Scenes
 		List<FieldInfo> fields = new List<FieldInfo>();
 		for (Type t = a_c.GetType(); t != null && t.Assembly == s_game; t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if ((f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsNotSerialized && !f.IsInitOnly) fields.Add(f);
+				if ((f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly) fields.Add(f);
 		for (int pass = 0; pass < 3; pass++)
 			foreach (FieldInfo f in fields)
 			{
@@ -309,8 +309,12 @@ public static class Scenes
 		industry.m_spawnPos.localPosition = new Vector3(0, 0.5f, 3);
 		GameObject pickup = Make("PickupPoint", Farm.transform, LayerIgnoreRaycast, "PickupPoint");
 		Box(pickup, new Vector3(16, 4, 16)).isTrigger = true;
+		GameObject lamp = Make("MainLight", Farm.transform);
+		lamp.transform.localPosition = new Vector3(0, 3.5f, 0);
+		lamp.AddComponent<Light>();
+		lamp.SetActive(false);
 
-		Castle = Obj<ObjectBase>("Castle", 6, ID.BUILDING, new Vector3(5, 6, 5), PackID.PACK_1, 1500);
+		Castle = Obj<ObjectBase>("Castle", 6, ID.BUILDING, new Vector3(5, 6, 5), PackID.PACK_1, 999);
 
 		Wagon = Vehicle("Wagon", 10000, PackID.STANDARD, true);
 		Locomotive = Vehicle("Steam Engine", 10001, PackID.STANDARD, false);
@@ -319,7 +323,7 @@ public static class Scenes
 			new ObjectVehicleChild { m_childrenPrefabVehicle = Wagon, m_childrenVehiclesSeparation = 6 },
 			new ObjectVehicleChild { m_childrenPrefabVehicle = Wagon, m_childrenVehiclesSeparation = 1 } };
 		Express = Vehicle("Express", 10002, PackID.PACK_2, false);
-		Express.m_VCAmount = 4000;
+		Express.m_VCAmount = 2000;
 
 		Categories = new[] { Category("Trees", Tree), Category("Rocks", Rock), Category("Roads", Road), Category("People", Walker),
 			Category("Buildings", Farm, Castle) };

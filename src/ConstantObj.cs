@@ -561,7 +561,11 @@ public class ConstantObj : MonoBehaviour
 	public void SetLoadFromFile(bool a_loadFromFile, bool a_isOnlineBuild = false)
 	{
 		m_loadFromFile = a_loadFromFile;
-		m_loadFromFileIsOnline = a_isOnlineBuild;
+		// Loading clears the flag before it asks whether the build is online, so that answer stays.
+		if(a_loadFromFile)
+		{
+			m_loadFromFileIsOnline = a_isOnlineBuild;
+		}
 	}
 
 	public bool LoadFromFile(){return m_loadFromFile;}

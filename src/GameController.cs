@@ -1544,6 +1544,11 @@ public class GameController : MonoBehaviour
 		else if (a_obj == m_btnObjectControlsDelete.gameObject)
 		{
 			SetInputStatus(InputStatus.OBJECTS_DELETE);
+			// A selected object is deleted only once the player confirms.
+			if (m_selectedObject)
+			{
+				ChangePanel(PanelStatus.OBJECT_DELETE);
+			}
 		}
 		else if (a_obj == m_btnObjectControlsMove.gameObject)
 		{

@@ -907,12 +907,12 @@ public class MainMenu : MonoBehaviour
 		else if(a_buildStatus == Build.BuildStatus.ONLINE_LOCAL)
 		{
 			//drag scroll view
-			ConstantObj.Instance.AddChild(m_scrollViewBuildGrid.gameObject, temp.gameObject);
+			ConstantObj.Instance.AddChild(m_scrollViewBuildLocalGrid.gameObject, temp.gameObject);
 
 			//drag scroll view
 			if(temp.GetComponent<UIDragScrollView>())
 			{
-				temp.GetComponent<UIDragScrollView>().scrollView = m_scrollViewBuild;
+				temp.GetComponent<UIDragScrollView>().scrollView = m_scrollViewBuildLocal;
 			}
 
 			//set up
@@ -1851,9 +1851,6 @@ public class MainMenu : MonoBehaviour
 		//layout
 		string layoutLocation = ConstantObj.Instance.m_appLayouts + a_folder + "/" + a_layoutName;
 
-		//cache this locally
-		ConstantObj.Instance.CacheOnlineLayoutInfoLocally();
-
 		WWW wwwLayout = new WWW(layoutLocation);
 		while(!wwwLayout.isDone)
 		{
@@ -1879,6 +1876,9 @@ public class MainMenu : MonoBehaviour
 			string location = Application.persistentDataPath + "/" + 
 				ConstantObj.Instance.m_buildFolder + "/" + a_layoutName;
 			File.WriteAllBytes(location, data);
+
+			//cache this locally
+			ConstantObj.Instance.CacheOnlineLayoutInfoLocally();
 
 			//notification
 			if(Notification.Instance && a_showNotification)

@@ -205,10 +205,11 @@ public class ObjectBase : MonoBehaviour
 
     public virtual void Start()
     {
-		// Objects of owned packs start unlocked; the others start the lock countdown.
+		// Objects of owned packs, or whose list row is unlocked, start unlocked; the others start
+		// the lock countdown.
 		if(PurchaseController.Instance)
 		{
-			if(PurchaseController.Instance.IsPurchased(m_packID))
+			if(PurchaseController.Instance.IsPurchased(m_packID) || (m_listItem && !m_listItem.m_isLocked))
 				Unlock ();
 			else
 				StartLockProcess();
