@@ -62,6 +62,10 @@ public class ConstantObj : MonoBehaviour
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
 		m_nextSceneName = m_gameSceneName;
+
+		// The first start's downloads write town files and screenshots straight into these folders.
+		GetBuildFolder(true);
+		Directory.CreateDirectory(Application.persistentDataPath + "/" + m_screenshotsFolder);
 	}
 
 	public void DebugPrint(string a_msg)
@@ -467,12 +471,12 @@ public class ConstantObj : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Writes the current online town's listing entry, in the server's listing shape, so the
+	/// Writes the listing entry of a_build (default: the current online town), in the server's listing shape, so the
 	/// downloaded towns can be listed offline.
 	/// </summary>
-	public void CacheOnlineLayoutInfoLocally()
+	public void CacheOnlineLayoutInfoLocally(Build a_build = null)
 	{
-		Build b = m_currentBuild;
+		Build b = a_build != null ? a_build : m_currentBuild;
 		if(b == null || !b.HasOnlineID())
 		{
 			return;

@@ -906,13 +906,14 @@ public class MainMenu : MonoBehaviour
 		}
 		else if(a_buildStatus == Build.BuildStatus.ONLINE_LOCAL)
 		{
-			//drag scroll view
-			ConstantObj.Instance.AddChild(m_scrollViewBuildLocalGrid.gameObject, temp.gameObject);
+			// Downloaded towns join the town list, and the online panel's Downloaded list there.
+			bool onlinePanel = m_menuStatus == MenuStatus.BUILD_ONLINE;
+			ConstantObj.Instance.AddChild((onlinePanel ? m_scrollViewBuildLocalGrid : m_scrollViewBuildGrid).gameObject, temp.gameObject);
 
 			//drag scroll view
 			if(temp.GetComponent<UIDragScrollView>())
 			{
-				temp.GetComponent<UIDragScrollView>().scrollView = m_scrollViewBuildLocal;
+				temp.GetComponent<UIDragScrollView>().scrollView = onlinePanel ? m_scrollViewBuildLocal : m_scrollViewBuild;
 			}
 
 			//set up
@@ -1723,6 +1724,8 @@ public class MainMenu : MonoBehaviour
 
 	public void ListOnlineLocalLayouts(string a_nameFilter = "")
 	{
+		// The list is made anew each time (a filter shows only its matches).
+		ClearScrollViewBuildOnlineLocal();
 		StartCoroutine(ProcessListOnlineLocalLayouts(a_nameFilter));
 	}
 
@@ -1850,6 +1853,7 @@ public class MainMenu : MonoBehaviour
 	{
 		//layout
 		string layoutLocation = ConstantObj.Instance.m_appLayouts + a_folder + "/" + a_layoutName;
+		Build build = ConstantObj.Instance.GetCurrentBuild();
 
 		WWW wwwLayout = new WWW(layoutLocation);
 		while(!wwwLayout.isDone)
@@ -1878,7 +1882,7 @@ public class MainMenu : MonoBehaviour
 			File.WriteAllBytes(location, data);
 
 			//cache this locally
-			ConstantObj.Instance.CacheOnlineLayoutInfoLocally();
+			ConstantObj.Instance.CacheOnlineLayoutInfoLocally(build);
 
 			//notification
 			if(Notification.Instance && a_showNotification)

@@ -82,7 +82,8 @@ namespace UnityEngine
 				if (rb && rb.gameObject.activeInHierarchy) rb.Step(dt);
 			}
 
-			List<Collider> all = LiveColliders();
+			// As in Unity, an object destroyed during this frame takes no part in the next physics step.
+			List<Collider> all = LiveColliders().FindAll(c => !DestroyedThisFrame(c));
 			Rigidbody[] bodies = all.ConvertAll(c => c.attachedRigidbody).ToArray();
 			Bounds[] bounds = all.ConvertAll(c => c.bounds).ToArray();
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
@@ -114,6 +115,14 @@ namespace UnityEngine
 					if (a && b) Send(b, "OnCollisionEnter", toB);
 				}
 			}
+		}
+
+		static bool DestroyedThisFrame(Collider c)
+		{
+			if (Simulation.s_destroyQueue.Count == 0) return false;
+			if (Simulation.s_destroyQueue.Contains(c)) return true;
+			for (Transform t = c.transform; t; t = t.parent) if (Simulation.s_destroyQueue.Contains(t.gameObject)) return true;
+			return false;
 		}
 
 		static Collision Make(Collider other, Vector3 point) => new Collision { collider = other, contacts = new[] { new ContactPoint { point = point } } };
