@@ -73,6 +73,22 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	/// <summary>Coins as a player gets them: a coin pack from the store, which pays only because this test says so.
+	/// Answers the coins now held.</summary>
+	protected int BuyCoins(Purchasable.PackID a_coinPack)
+	{
+		StoreService.ApprovePurchasesForTest(true);
+		try
+		{
+			PurchaseController.Instance.Purchase(a_coinPack, false, 0);
+		}
+		finally
+		{
+			StoreService.ApprovePurchasesForTest(false);
+		}
+		return ConstantObj.Instance.GetCurrency();
+	}
+
 	public void Dispose()
 	{
 		string[] exceptions = Simulation.Log.Where(l => l.StartsWith("Exception")).ToArray();

@@ -261,11 +261,11 @@ public class MenuTests : MenuTest
 		Assert.Contains("notification: You need 5,000 coins to unlock the Pack 1\n", screen);
 		Assert.Contains("Castle [locked 1,500 coins]", screen);
 
-		ConstantObj.Instance.AddCurrency(6000);
+		int coins = BuyCoins(Purchasable.PackID.VC_PACK_3);
 		Run("row Castle", "click m_btnTryObjectBuy", "click m_btnBuyWithVC", "wait 0.2");
 		screen = Show();
 		Assert.Contains("notification: Pack 1 purchased!\n", screen);
-		Assert.Contains("coins: 1000\n", screen);
+		Assert.Contains("coins: " + (coins - 5000) + "\n", screen);
 		Assert.Contains("list m_scrollViewItemsGrid: Farm | Castle\n", screen);
 	}
 
@@ -274,7 +274,7 @@ public class MenuTests : MenuTest
 	public void CoinShopSendsPacksToTheStoreAndTheFreePackToAds()
 	{
 		Begin();
-		// This (android) build hides the coin button in Awake; the other builds show it.
+		// The menu hides its coin button in Awake; the shop opens through it once it is shown.
 		Menu.m_btnCoins.gameObject.SetActive(true);
 		Run("click m_btnCoins", "wait 0.2");
 		string screen = Show();

@@ -129,10 +129,10 @@ public class RulesTests : GameTest
 		Assert.Equal("Get more tries for 500 coins.", GameController.Instance.m_labelTryObjectYes.text);
 		Assert.Equal(0, PurchaseController.Instance.GetFreeTrialUseObjects());
 
-		ConstantObj.Instance.AddCurrency(600);
+		int coins = BuyCoins(PackID.VC_PACK_1);
 		Run("click m_btnTryObjectYes");
 		Assert.Equal("More Tries purchased!", Note);
-		Assert.Equal(100, ConstantObj.Instance.GetCurrency());
+		Assert.Equal(coins - 500, ConstantObj.Instance.GetCurrency());
 		Run("row Castle");
 		Assert.Equal("Try it now! 3 free tries remain.", GameController.Instance.m_labelTryObjectYes.text);
 		Assert.Equal(3, Placed("Castle").Length);
@@ -157,12 +157,12 @@ public class RulesTests : GameTest
 		Assert.False(tree.IsLocked());
 		Assert.Equal("Objects you don't own have been blown up.", Note);
 
-		ConstantObj.Instance.AddCurrency(5000);
+		int coins = BuyCoins(PackID.VC_PACK_3);
 		Run("click m_btnVehicleDifVehicle");
 		Run(ViewCastle);
 		Run("click m_btnTryObjectBuy", "click m_btnBuyWithVC");
 		Assert.Equal("Pack 1 purchased!", Note);
-		Assert.Equal(0, ConstantObj.Instance.GetCurrency());
+		Assert.Equal(coins - 5000, ConstantObj.Instance.GetCurrency());
 		Assert.Equal("list m_scrollViewItemsGrid: Farm | Castle", Items());
 		Assert.False(castle.IsLocked());
 		Assert.True(castle.collider.enabled && castle.IsPurchased());
