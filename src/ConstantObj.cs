@@ -14,9 +14,7 @@ public class ConstantObj : MonoBehaviour
 	public float m_currentContentVersion = 1.0f;
 	public float m_globalBackgroundOpacity = 0.75f;
 	public int m_voteToIncBy = 1;
-	public int m_startingCurrency = 0;
 	public bool m_autoSaveOnStart = true;
-	public bool m_isBetaBuild = false;
 	public string m_defaultPlayerName = "Player";
 
 	// Server (set by the start from its setting)
@@ -91,21 +89,7 @@ public class ConstantObj : MonoBehaviour
 
 	public bool GetDisableBetaBuilds(){return m_disableBetaBuilds;}
 
-	/// <summary>
-	/// The server can switch off beta builds: a beta build then tells the player and quits.
-	/// </summary>
-	public void SetDisableBetaBuilds(bool a_disable)
-	{
-		m_disableBetaBuilds = a_disable;
-		if(a_disable && m_isBetaBuild)
-		{
-			if(Notification.Instance)
-			{
-				Notification.Instance.Show("This beta version has ended.", Notification.NotificationStatus.ERROR, 5f, false, true, true);
-			}
-			Application.Quit();
-		}
-	}
+	public void SetDisableBetaBuilds(bool a_disable){m_disableBetaBuilds = a_disable;}
 
 	/// <summary>
 	/// No push notification service exists here, so there is nothing to fetch.
@@ -137,7 +121,7 @@ public class ConstantObj : MonoBehaviour
 	#region CURRENCY
 	public int GetCurrency()
 	{
-		return EncryptedPlayerPrefs.GetInt("Currency", m_startingCurrency);
+		return EncryptedPlayerPrefs.GetInt("Currency");
 	}
 
 	public bool CanPurchase(int a_amount)
@@ -471,23 +455,22 @@ public class ConstantObj : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Writes the listing entry of a_build (default: the current online town), in the server's listing shape, so the
-	/// downloaded towns can be listed offline.
+	/// Writes the listing entry of a_build, in the server's listing shape, so the downloaded towns
+	/// can be listed offline.
 	/// </summary>
-	public void CacheOnlineLayoutInfoLocally(Build a_build = null)
+	public void CacheOnlineLayoutInfoLocally(Build a_build)
 	{
-		Build b = a_build != null ? a_build : m_currentBuild;
-		if(b == null || !b.HasOnlineID())
+		if(a_build == null || !a_build.HasOnlineID())
 		{
 			return;
 		}
 		Dictionary<string, object> entry = new Dictionary<string, object>();
-		entry["id"] = b.GetOnlineID();
-		entry["user_id"] = b.GetOwnerID();
-		entry["file_dir"] = b.GetFileLocation();
-		entry["name"] = b.GetName();
-		entry["version"] = b.GetVersion();
-		entry["votes"] = b.GetVotes();
+		entry["id"] = a_build.GetOnlineID();
+		entry["user_id"] = a_build.GetOwnerID();
+		entry["file_dir"] = a_build.GetFileLocation();
+		entry["name"] = a_build.GetName();
+		entry["version"] = a_build.GetVersion();
+		entry["votes"] = a_build.GetVotes();
 		Dictionary<string, object> layouts = new Dictionary<string, object>();
 		layouts["count"] = 1;
 		layouts["layout0"] = new object[] {entry};
@@ -495,7 +478,7 @@ public class ConstantObj : MonoBehaviour
 		data["layouts"] = new object[] {layouts};
 		Dictionary<string, object> root = new Dictionary<string, object>();
 		root["data"] = data;
-		File.WriteAllText(GetBuildFolder(true) + "/" + b.GetOnlineID() + m_localCacheExt, System.Text.Json.JsonSerializer.Serialize(root));
+		File.WriteAllText(GetBuildFolder(true) + "/" + a_build.GetOnlineID() + m_localCacheExt, System.Text.Json.JsonSerializer.Serialize(root));
 	}
 	#endregion
 

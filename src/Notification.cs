@@ -40,10 +40,6 @@ public class Notification : MonoBehaviour
 		}
 
 		Instance = this;
-		if(!m_container && m_label)
-		{
-			m_container = m_label.gameObject;
-		}
 		SetVisible(false);
 	}
 
@@ -92,7 +88,7 @@ public class Notification : MonoBehaviour
 		}
 	}
 
-	public void Hide()
+	private void Hide()
 	{
 		m_showing = false;
 		m_showingPriority = false;

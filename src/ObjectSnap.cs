@@ -32,11 +32,6 @@ public class ObjectSnap : MonoBehaviour
 			m_rootObj.SetSnapObj(this);
 		}
 
-		if (m_snapObjects == null || m_snapObjects.Length == 0)
-		{
-			m_snapObjects = GetComponentsInChildren<ObjectSnapChild>();
-		}
-
 		for (int i = 0; i < m_snapObjects.Length; i++)
 		{
 			m_snapObjects[i].m_snapParent = this;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections;
 
 /// <summary>
 /// One effect prefab per PFX, with the time it plays for.
@@ -41,42 +40,23 @@ public class ParticleEffectsManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Spawns the effect at a_pos (under a_parent when given); NONE or an effect without a prefab
-	/// spawns nothing and returns null.
+	/// Spawns the effect at a_pos; NONE or an effect without a prefab spawns nothing. The callers
+	/// give no a_parent.
 	/// </summary>
-	public GameObject SpawnPFX(PFX a_pfx, Vector3 a_pos, Transform a_parent = null)
+	public void SpawnPFX(PFX a_pfx, Vector3 a_pos, Transform a_parent = null)
 	{
 		if (a_pfx == PFX.NONE || m_effects == null)
 		{
-			return null;
+			return;
 		}
 
 		for (int i = 0; i < m_effects.Length; i++)
 		{
 			if (m_effects[i].m_pfx == a_pfx && m_effects[i].m_prefab)
 			{
-				GameObject obj = Instantiate(m_effects[i].m_prefab, a_pos, m_effects[i].m_prefab.transform.rotation) as GameObject;
-
-				if (a_parent)
-				{
-					obj.transform.parent = a_parent;
-				}
-
-				StartCoroutine(RemoveAfter(obj, m_effects[i].m_lifetime));
-				return obj;
+				Destroy(Instantiate(m_effects[i].m_prefab, a_pos, m_effects[i].m_prefab.transform.rotation), m_effects[i].m_lifetime);
+				return;
 			}
-		}
-
-		return null;
-	}
-
-	private IEnumerator RemoveAfter(GameObject a_obj, float a_lifetime)
-	{
-		yield return new WaitForSeconds(a_lifetime);
-
-		if (a_obj)
-		{
-			Destroy(a_obj);
 		}
 	}
 }

@@ -13,7 +13,6 @@ public class Purchasable : MonoBehaviour
 		PACK_1,
 		PACK_2,
 		PACK_3,
-		UNLOCK_ALL,
 		VC_PACK_1,
 		VC_PACK_2,
 		VC_PACK_3,

@@ -66,10 +66,6 @@ public class PurchaseController : Purchasable
 		{
 			return true;
 		}
-		if(a_packID >= PackID.PACK_1 && a_packID <= PackID.PACK_3 && EncryptedPlayerPrefs.GetInt("Pack_" + PackID.UNLOCK_ALL, 0) == 1)
-		{
-			return true;
-		}
 		return EncryptedPlayerPrefs.GetInt("Pack_" + a_packID, 0) == 1;
 	}
 
@@ -91,7 +87,6 @@ public class PurchaseController : Purchasable
 		case PackID.PACK_1: return m_pack1Name;
 		case PackID.PACK_2: return m_pack2Name;
 		case PackID.PACK_3: return m_pack3Name;
-		case PackID.UNLOCK_ALL: return "All Packs";
 		case PackID.MORE_TRIES_USE: return "More Tries";
 		case PackID.VC_PACK_FREE: return "Free Coins";
 		case PackID.VC_PACK_1: case PackID.VC_PACK_2: case PackID.VC_PACK_3: case PackID.VC_PACK_4:
@@ -107,7 +102,6 @@ public class PurchaseController : Purchasable
 		case PackID.PACK_1: return m_productIDPack1DefaultCoins;
 		case PackID.PACK_2: return m_productIDPack2DefaultCoins;
 		case PackID.PACK_3: return m_productIDPack3DefaultCoins;
-		case PackID.UNLOCK_ALL: return m_productIDUnlockAllDefaultCoins;
 		case PackID.MORE_TRIES_USE: return m_productIDMoreTriesUseCost;
 		}
 		return 0;
@@ -227,32 +221,17 @@ public class PurchaseController : Purchasable
 	private void OwnPack(PackID a_packID)
 	{
 		EncryptedPlayerPrefs.SetInt("Pack_" + a_packID, 1);
-		List<PackID> unlocked = new List<PackID>();
-		if(a_packID == PackID.UNLOCK_ALL)
-		{
-			unlocked.Add(PackID.PACK_1);
-			unlocked.Add(PackID.PACK_2);
-			unlocked.Add(PackID.PACK_3);
-		}
-		else
-		{
-			unlocked.Add(a_packID);
-		}
-
 		m_registeredObjects.RemoveAll(r => !r.Value);
-		foreach(PackID pack in unlocked)
+		foreach(KeyValuePair<PackID, ListItemObject> r in m_registeredObjects)
 		{
-			foreach(KeyValuePair<PackID, ListItemObject> r in m_registeredObjects)
+			if(r.Key == a_packID)
 			{
-				if(r.Key == pack)
-				{
-					r.Value.Unlock();
-				}
+				r.Value.Unlock();
 			}
-			if(unlockPack != null)
-			{
-				unlockPack(pack);
-			}
+		}
+		if(unlockPack != null)
+		{
+			unlockPack(a_packID);
 		}
 	}
 
@@ -263,7 +242,7 @@ public class PurchaseController : Purchasable
 	{
 		StoreService.RestorePurchases(delegate(List<string> a_productIDs)
 		{
-			for(PackID p = PackID.PACK_1; p <= PackID.UNLOCK_ALL; p++)
+			for(PackID p = PackID.PACK_1; p <= PackID.PACK_3; p++)
 			{
 				if(a_productIDs != null && a_productIDs.Contains(GetProductID(p)))
 				{

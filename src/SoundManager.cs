@@ -35,14 +35,6 @@ public class SoundManager : MonoBehaviour
 		Instance = this;
 		DontDestroyOnLoad(gameObject);
 
-		if(!m_musicSource)
-		{
-			m_musicSource = gameObject.AddComponent<AudioSource>();
-		}
-		if(!m_sFXSource)
-		{
-			m_sFXSource = gameObject.AddComponent<AudioSource>();
-		}
 		m_musicSource.loop = true;
 		m_musicVolume = PlayerPrefs.GetFloat("MusicVolume", 1f);
 		m_sFXVolume = PlayerPrefs.GetFloat("SoundFXVolume", 1f);

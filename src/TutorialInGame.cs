@@ -2,32 +2,13 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// One tutorial step: its text, what the finger points at, and what ends it.
-/// </summary>
-[System.Serializable]
-public class TutorialStep
-{
-	public string m_text = string.Empty;
-	public GameObject m_pointAt;
-	public TutorialInGame.Goal m_goal = TutorialInGame.Goal.TRACK_LENGTH;
-}
-
-/// <summary>
-/// The builder's first-run tutorial: shows each step's text on m_label, points GameController's
-/// finger at the step's control, waits for the step's goal, then completes through
-/// GameController.CompleteTutorial. Without steps set, it teaches laying track and adding a
-/// vehicle.
+/// The builder's first-run tutorial: shows each step's text on m_label and points GameController's
+/// finger at the step's control until its goal is met (track of the minimum length, then a
+/// vehicle chosen), then completes through GameController.CompleteTutorial.
 /// </summary>
 public class TutorialInGame : MonoBehaviour
 {
-	public enum Goal
-	{
-		TRACK_LENGTH,
-		VEHICLE_SELECTED
-	}
-
 	public UILabel m_label;
-	public TutorialStep[] m_steps;
 
 	public static TutorialInGame Instance { get; set; }
 
@@ -45,12 +26,6 @@ public class TutorialInGame : MonoBehaviour
 	public void StartTutorial()
 	{
 		Kill();
-
-		if (m_steps == null || m_steps.Length == 0)
-		{
-			m_steps = DefaultSteps();
-		}
-
 		StartCoroutine(ProcessTutorial());
 	}
 
@@ -65,47 +40,38 @@ public class TutorialInGame : MonoBehaviour
 
 	private IEnumerator ProcessTutorial()
 	{
-		for (int i = 0; i < m_steps.Length; i++)
-		{
-			if (m_label)
-			{
-				m_label.text = m_steps[i].m_text;
-			}
-
-			PointAt(m_steps[i].m_pointAt);
-
-			while (!GoalReached(m_steps[i].m_goal))
-			{
-				yield return null;
-			}
-		}
-
-		PointAt(null);
-
-		if (GameController.Instance)
-		{
-			GameController.Instance.CompleteTutorial();
-		}
-	}
-
-	private bool GoalReached(Goal a_goal)
-	{
 		GameController gc = GameController.Instance;
 
 		if (!gc)
 		{
-			return false;
+			yield break;
 		}
 
-		switch (a_goal)
+		SetText("Tap the ground to lay track. Lay at least " + gc.m_minimumTrackLength + " meters.");
+
+		while (!gc.mSpline || gc.mSpline.Length < gc.m_minimumTrackLength)
 		{
-			case Goal.TRACK_LENGTH:
-				return gc.mSpline && gc.mSpline.Length >= gc.m_minimumTrackLength;
-			case Goal.VEHICLE_SELECTED:
-				return gc.GetSelectedVehicle() != null;
+			yield return null;
 		}
 
-		return false;
+		SetText("Now open Vehicles and pick one to put it on your track.");
+		PointAt(gc.m_btnHeaderVehicles ? gc.m_btnHeaderVehicles.gameObject : null);
+
+		while (gc.GetSelectedVehicle() == null)
+		{
+			yield return null;
+		}
+
+		PointAt(null);
+		gc.CompleteTutorial();
+	}
+
+	private void SetText(string a_text)
+	{
+		if (m_label)
+		{
+			m_label.text = a_text;
+		}
 	}
 
 	private void PointAt(GameObject a_obj)
@@ -122,23 +88,5 @@ public class TutorialInGame : MonoBehaviour
 		{
 			finger.transform.position = a_obj.transform.position;
 		}
-	}
-
-	private TutorialStep[] DefaultSteps()
-	{
-		TutorialStep track = new TutorialStep();
-		track.m_text = "Tap the ground to lay track. Lay at least " + (GameController.Instance ? GameController.Instance.m_minimumTrackLength : 30) + " meters.";
-		track.m_goal = Goal.TRACK_LENGTH;
-
-		TutorialStep vehicle = new TutorialStep();
-		vehicle.m_text = "Now open Vehicles and pick one to put it on your track.";
-		vehicle.m_goal = Goal.VEHICLE_SELECTED;
-
-		if (GameController.Instance && GameController.Instance.m_btnHeaderVehicles)
-		{
-			vehicle.m_pointAt = GameController.Instance.m_btnHeaderVehicles.gameObject;
-		}
-
-		return new TutorialStep[] { track, vehicle };
 	}
 }

@@ -1,16 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// A sub menu that opens and closes over the panel it belongs to; it starts closed unless
-/// m_startShown is set.
+/// A sub menu that opens and closes over the panel it belongs to; it starts closed.
 /// </summary>
 public class UISubMenu : MonoBehaviour
 {
-	public bool m_startShown = false;
-
 	public virtual void Awake()
 	{
-		gameObject.SetActive(m_startShown);
+		gameObject.SetActive(false);
 	}
 
 	public virtual void Show()

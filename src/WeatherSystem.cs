@@ -27,8 +27,8 @@ public class WeatherSystem : MonoBehaviour
 	/// </summary>
 	public ProcessDayNight processDayNight;
 
-	public Weather m_weather = Weather.SUN;
-	public TimeOfDay m_timeOfDay = TimeOfDay.DAY;
+	private Weather m_weather = Weather.SUN;
+	private TimeOfDay m_timeOfDay = TimeOfDay.DAY;
 
 	public GameObject m_effectSun;
 	public GameObject m_effectRain;

@@ -68,13 +68,6 @@ public static class LevelSerializer
 		return entry;
 	}
 
-	public static string SerializeLevel()
-	{
-		string data = Serialize();
-		Report("Done", 1);
-		return data;
-	}
-
 	public static void SerializeLevelToFile(string a_path)
 	{
 		File.WriteAllText(a_path, Serialize());

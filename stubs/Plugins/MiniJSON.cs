@@ -1,4 +1,4 @@
-// Stand-in for MiniJSON (not rebuilt): Json.Deserialize/Serialize handed on to System.Text.Json.
+// Stand-in for MiniJSON (not rebuilt): Json.Deserialize handed on to System.Text.Json.
 using System.Collections.Generic;
 using System.Text.Json;
 
@@ -18,11 +18,6 @@ namespace MiniJSON
 			{
 				return null;
 			}
-		}
-
-		public static string Serialize(object obj)
-		{
-			return JsonSerializer.Serialize(obj);
 		}
 
 		static object Convert(JsonElement e)

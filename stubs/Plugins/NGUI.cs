@@ -102,7 +102,6 @@ public class UIInput : MonoBehaviour
 			}
 			return m_label;
 		}
-		set { m_label = value; if (value != null && defaultText == null) defaultText = value.text; }
 	}
 
 	public string value

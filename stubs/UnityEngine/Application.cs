@@ -5,10 +5,8 @@ using System.IO;
 namespace UnityEngine
 {
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 
 	public static class Application
 	{
@@ -23,7 +21,6 @@ namespace UnityEngine
 			}
 		}
 		public static NetworkReachability internetReachability => Simulation.Online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
-		public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 		public static string loadedLevelName { get; internal set; } = "";
 		public static void LoadLevel(string name) => Simulation.s_pendingLevel = name;
 		public static void Quit() => Simulation.QuitRequested = true;
@@ -56,12 +53,7 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static Object Load(string path) => Load(path, typeof(Object));
-		public static Object Load(string path, Type type)
-		{
-			if (!Simulation.s_prefabs.TryGetValue(path, out GameObject go) || !go) return null;
-			return type.IsInstanceOfType(go) ? go : go.GetComponent(type);
-		}
+		public static Object Load(string path) => Simulation.s_prefabs.TryGetValue(path, out GameObject go) && go ? go : null;
 	}
 
 	public static class SystemInfo

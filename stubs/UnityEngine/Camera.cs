@@ -7,15 +7,10 @@ namespace UnityEngine
 	{
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public bool orthographic;
-		public float orthographicSize = 5f;
-		public float depth;
 		public RenderTexture targetTexture;
-		float m_aspect = -1f;
 
-		public float aspect { get => m_aspect > 0f ? m_aspect : (float)Screen.width / Math.Max(1, Screen.height); set => m_aspect = value; }
-		public void ResetAspect() => m_aspect = -1f;
+		float aspect => (float)Screen.width / Screen.height;
+		public void ResetAspect() { }
 		public void Render() { }
 
 		public static Camera main
@@ -35,7 +30,7 @@ namespace UnityEngine
 		Vector3 ScreenToLocal(Vector3 p)
 		{
 			float nx = p.x / Screen.width * 2f - 1f, ny = p.y / Screen.height * 2f - 1f;
-			float h = orthographic ? orthographicSize : p.z * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float h = p.z * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			return new Vector3(nx * h * aspect, ny * h, p.z);
 		}
 
@@ -45,13 +40,13 @@ namespace UnityEngine
 		{
 			position.z = nearClipPlane;
 			Vector3 origin = ScreenToWorldPoint(position);
-			return new Ray(origin, orthographic ? transform.forward : origin - transform.position);
+			return new Ray(origin, origin - transform.position);
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			float h = orthographic ? orthographicSize : Math.Abs(l.z) * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float h = Math.Abs(l.z) * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			if (h == 0f) return new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, l.z);
 			return new Vector3((l.x / (h * aspect) + 1f) * 0.5f * Screen.width, (l.y / h + 1f) * 0.5f * Screen.height, l.z);
 		}

@@ -26,7 +26,7 @@ namespace UnityEngine
 		public abstract Bounds bounds { get; }
 		internal abstract Vector3 ClosestPoint(Vector3 p);
 		// Sweeps a sphere of radius a_radius (0: a ray) from o along unit direction d; no hit when it starts inside.
-		internal abstract bool Cast(Vector3 o, Vector3 d, float a_radius, out float t, out Vector3 point, out Vector3 normal);
+		internal abstract bool Cast(Vector3 o, Vector3 d, float a_radius, out float t, out Vector3 point);
 
 		internal static Bounds BoundsOf(Vector3[] pts)
 		{
@@ -67,28 +67,26 @@ namespace UnityEngine
 			return ToWorld(center + new Vector3(Mathf.Clamp(l.x, -h.x, h.x), Mathf.Clamp(l.y, -h.y, h.y), Mathf.Clamp(l.z, -h.z, h.z)));
 		}
 
-		internal override bool Cast(Vector3 o, Vector3 d, float a_radius, out float t, out Vector3 point, out Vector3 normal)
+		internal override bool Cast(Vector3 o, Vector3 d, float a_radius, out float t, out Vector3 point)
 		{
-			t = 0f; point = normal = Vector3.zero;
+			t = 0f; point = Vector3.zero;
 			Vector3 s = Scale;
 			if (s.x == 0f || s.y == 0f || s.z == 0f) return false;
 			Vector3 lo = ToLocal(o) - center, ld = Quaternion.Inverse(transform.rotation) * d;
 			ld = new Vector3(ld.x / s.x, ld.y / s.y, ld.z / s.z);
 			Vector3 h = Half + new Vector3(a_radius / Math.Abs(s.x), a_radius / Math.Abs(s.y), a_radius / Math.Abs(s.z));
-			float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity; int axis = -1; float sign = 0f;
+			float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity; int axis = -1;
 			for (int i = 0; i < 3; i++)
 			{
 				if (Math.Abs(ld[i]) < 1e-12f) { if (lo[i] < -h[i] || lo[i] > h[i]) return false; continue; }
 				float t1 = (-h[i] - lo[i]) / ld[i], t2 = (h[i] - lo[i]) / ld[i];
 				float near = Math.Min(t1, t2), far = Math.Max(t1, t2);
-				if (near > tMin) { tMin = near; axis = i; sign = ld[i] > 0f ? -1f : 1f; }
+				if (near > tMin) { tMin = near; axis = i; }
 				if (far < tMax) tMax = far;
 				if (tMin > tMax) return false;
 			}
 			if (axis < 0 || tMin < 0f) return false;
 			t = tMin;
-			Vector3 n = Vector3.zero; n[axis] = sign * Math.Sign(s[axis]);
-			normal = (transform.rotation * n).normalized;
 			point = a_radius > 0f ? ClosestPoint(o + d * t) : o + d * t;
 			return true;
 		}
@@ -110,9 +108,9 @@ namespace UnityEngine
 			return v.magnitude <= r ? p : c + v.normalized * r;
 		}
 
-		internal override bool Cast(Vector3 o, Vector3 d, float a_radius, out float t, out Vector3 point, out Vector3 normal)
+		internal override bool Cast(Vector3 o, Vector3 d, float a_radius, out float t, out Vector3 point)
 		{
-			t = 0f; point = normal = Vector3.zero;
+			t = 0f; point = Vector3.zero;
 			Vector3 c = WorldCenter, m = o - c; float r = WorldRadius, rr = r + a_radius;
 			float b = Vector3.Dot(m, d), cc = Vector3.Dot(m, m) - rr * rr;
 			if (cc < 0f) return false;
@@ -120,8 +118,7 @@ namespace UnityEngine
 			if (disc < 0f) return false;
 			t = -b - (float)Math.Sqrt(disc);
 			if (t < 0f) return false;
-			normal = (o + d * t - c).normalized;
-			point = c + normal * r;
+			point = c + (o + d * t - c).normalized * r;
 			return true;
 		}
 	}

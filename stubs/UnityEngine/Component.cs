@@ -12,23 +12,16 @@ namespace UnityEngine
 		public GameObject gameObject => m_gameObject;
 		public Transform transform => m_gameObject.m_transform;
 		public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
-		public bool CompareTag(string t) => m_gameObject.tag == t;
 
 		public Rigidbody rigidbody => m_gameObject.rigidbody;
 		public Collider collider => m_gameObject.collider;
 		public Renderer renderer => m_gameObject.renderer;
 		public Camera camera => m_gameObject.camera;
 
-		public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
 		public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-		public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-		public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.BroadcastMessage(methodName, value, options);
 	}
 
 	public class Behaviour : Component

@@ -62,15 +62,13 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		[field: NonSerialized] public string currentState { get; private set; }
-		public void Play(string stateName) => currentState = stateName;
+		public void Play(string stateName) { }
 		public void StopPlayback() { }
 	}
 
 	public class Animation : Behaviour
 	{
-		[field: NonSerialized] public string playing { get; private set; }
-		public bool Play(string animation) { playing = animation; return true; }
+		public void Play(string animation) { }
 	}
 
 	public static class Gizmos

@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal string m_prefabPath;
 		internal Transform m_transform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			m_name = name;
@@ -25,16 +24,10 @@ namespace UnityEngine
 			m_components.Add(m_transform);
 			Simulation.s_objects.Add(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 
 		public Transform transform => m_transform;
-		public GameObject gameObject => this;
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public bool CompareTag(string t) => tag == t;
 
 		public bool activeSelf => m_activeSelf;
 		public bool activeInHierarchy => m_activeSelf && !m_asset && (m_transform.m_parent == null || m_transform.m_parent.gameObject.activeInHierarchy);
@@ -69,18 +62,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public T[] GetComponents<T>()
-		{
-			var list = new List<T>();
-			foreach (Component c in m_components) if (!c.m_destroyed && c is T t) list.Add(t);
-			return list.ToArray();
-		}
-		public T GetComponentInChildren<T>()
-		{
-			T[] all = GetComponentsInChildren<T>();
-			return all.Length > 0 ? all[0] : default;
-		}
-		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			var list = new List<T>();
@@ -103,9 +84,6 @@ namespace UnityEngine
 			return default;
 		}
 
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!activeInHierarchy) return;
@@ -115,37 +93,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>())
-				if (!mb.m_destroyed) Simulation.CallMessage(mb, methodName, value);
-		}
 
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in Simulation.LiveObjects())
-			{
-				if (!go.activeInHierarchy) continue;
-				if (name.Contains('/'))
-				{
-					string path = name.TrimStart('/');
-					Transform t = go.transform.parent == null ? go.transform : null;
-					int slash = path.IndexOf('/');
-					if (t != null && path.Substring(0, slash) == go.m_name)
-					{
-						Transform f = t.Find(path.Substring(slash + 1));
-						if (f != null && f.gameObject.activeInHierarchy) return f.gameObject;
-					}
-				}
-				else if (go.m_name == name) return go;
-			}
-			return null;
-		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in Simulation.LiveObjects()) if (go.activeInHierarchy && go.tag == tag) return go;
-			return null;
-		}
 	}
 }

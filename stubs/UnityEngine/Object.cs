@@ -34,7 +34,6 @@ namespace UnityEngine
 			if (t > 0f) Simulation.s_timedDestroys.Add((obj, Time.time + t));
 			else if (!Simulation.s_destroyQueue.Contains(obj)) Simulation.s_destroyQueue.Add(obj);
 		}
-		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Simulation.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -58,7 +57,5 @@ namespace UnityEngine
 			for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
 			return (Object[])arr;
 		}
-		public static Object FindObjectOfType(Type type) { Object[] all = FindObjectsOfType(type); return all.Length > 0 ? all[0] : null; }
-		public static T FindObjectOfType<T>() where T : Object => FindObjectOfType(typeof(T)) as T;
 	}
 }

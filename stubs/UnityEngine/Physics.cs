@@ -38,9 +38,9 @@ namespace UnityEngine
 			bool found = false;
 			foreach (Collider c in LiveColliders())
 			{
-				if (!InMask(c, layerMask) || !c.Cast(ray.origin, ray.direction, radius, out float t, out Vector3 p, out Vector3 n)) continue;
+				if (!InMask(c, layerMask) || !c.Cast(ray.origin, ray.direction, radius, out float t, out Vector3 p)) continue;
 				if (t > maxDistance || (found && t >= hitInfo.distance)) continue;
-				hitInfo = new RaycastHit { point = p, normal = n, distance = t, collider = c };
+				hitInfo = new RaycastHit { point = p, distance = t, collider = c };
 				found = true;
 			}
 			return found;

@@ -28,7 +28,6 @@ namespace UnityEngine
 		}
 
 		public void ReadPixels(Rect source, int destX, int destY) { }
-		public void Apply() { }
 
 		public byte[] EncodeToPNG()
 		{

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform m_parent;
 		internal readonly List<Transform> m_children = new List<Transform>();
@@ -31,8 +31,6 @@ namespace UnityEngine
 		public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
 
 		public Vector3 forward { get => rotation * Vector3.forward; set { if (value.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
 
 		public Transform parent
 		{
@@ -60,7 +58,6 @@ namespace UnityEngine
 		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public int childCount => m_children.Count;
 		public Transform GetChild(int index) => m_children[index];
-		public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
 
 		public Transform Find(string name)
 		{
@@ -90,11 +87,5 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 eulers) => m_localRotation = m_localRotation * Quaternion.Euler(eulers);
 		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-		public void LookAt(Transform target) => LookAt(target.position);
-		public void LookAt(Vector3 worldPosition)
-		{
-			Vector3 d = worldPosition - position;
-			if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d);
-		}
 	}
 }

@@ -21,11 +21,9 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			Task.Run(() => Run(url, form));
 		}
 
-		public string url { get; }
 		public bool isDone => m_done;
 		public float progress => m_done ? 1f : m_progress;
 		public string error => m_done ? m_error : null;
