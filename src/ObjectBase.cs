@@ -205,11 +205,11 @@ public class ObjectBase : MonoBehaviour
 
     public virtual void Start()
     {
-		// Objects of owned packs, or whose list row is unlocked, start unlocked; the others start
-		// the lock countdown.
+		// Objects of owned packs, or unlocked on their own, start unlocked; the others start the
+		// lock countdown.
 		if(PurchaseController.Instance)
 		{
-			if(PurchaseController.Instance.IsPurchased(m_packID) || (m_listItem && !m_listItem.m_isLocked))
+			if(PurchaseController.Instance.IsPurchased(m_packID) || PurchaseController.Instance.IsObjectUnlocked(m_id))
 				Unlock ();
 			else
 				StartLockProcess();

@@ -266,10 +266,18 @@ public class PurchaseController : Purchasable
 		}
 		m_registeredObjects.RemoveAll(r => !r.Value);
 		m_registeredObjects.Add(new KeyValuePair<PackID, ListItemObject>(a_packID, a_item));
-		if(a_item.m_prefabToSpawn && EncryptedPlayerPrefs.GetInt("UnlockedObject_" + a_item.m_prefabToSpawn.m_id, 0) == 1)
+		if(a_item.m_prefabToSpawn && IsObjectUnlocked(a_item.m_prefabToSpawn.m_id))
 		{
 			a_item.Unlock();
 		}
+	}
+
+	/// <summary>
+	/// True once the object was unlocked on its own (UnlockListItemObject).
+	/// </summary>
+	public bool IsObjectUnlocked(int a_id)
+	{
+		return EncryptedPlayerPrefs.GetInt("UnlockedObject_" + a_id, 0) == 1;
 	}
 
 	/// <summary>

@@ -170,6 +170,25 @@ public class RulesTests : GameTest
 		Assert.False(castle.IsLocked());
 	}
 
+	[Fact]
+	public void ObjectUnlockedWithCoinsStaysUnlockedWherePlacedAndAfterRestoreWithoutItsPack()
+	{
+		OpenBuilder();
+		ServerData.Instance.m_lockObjectTimerMin = ServerData.Instance.m_lockObjectTimerMax = 1f;
+		int coins = BuyCoins(PackID.VC_PACK_3);
+		Run(ViewCastle);
+		Run("click m_btnTryObjectUnlockWithVC", "wait 0.3", "tap 400 384", "wait 0.3");
+		Assert.Equal(coins - 1500, ConstantObj.Instance.GetCurrency());
+		Run(ViewCastle);
+		Run("tap 600 384", "wait 1.5");
+		Assert.Equal(2, Placed("Castle").Count(c => !c.IsLocked()));
+
+		Run("click m_btnHeaderHome", "click m_btnHomeSave", "wait 1");
+		Run("click m_btnHeaderHome", "click m_btnHomeRestore", "click m_btnSaveOnRestoreYes", "wait 2");
+		Assert.Equal(2, Placed("Castle").Count(c => !c.IsLocked()));
+		Assert.False(PurchaseController.Instance.IsPurchased(PackID.PACK_1));
+	}
+
 	// ---------------------------------------------------------------- the town save
 
 	static string TownState()
