@@ -23,7 +23,7 @@ public static class Scenes
 	public static ListItemObject RowObject;
 	public static ListItemVehicle RowVehicle;
 	public static ListItemContainer[] Categories;
-	public static ObjectBase Tree, Rock, Road, Walker, Farm, Castle;
+	public static ObjectBase Tree, Rock, Road, Walker, Car, Farm, Sawmill, Castle;
 	public static ObjectIndustry Crate;
 	public static ObjectVehicle Locomotive, Wagon, Express;
 	public static SplineControlPoint Handle;
@@ -298,7 +298,13 @@ public static class Scenes
 		anim.m_animMoveStates = new[] { "Walk" };
 		anim.m_playStillAnimOnStart = true;
 
-		// Goods of the farm (not in the catalogue, not saved).
+		// A car: drives along the roads (or wanders), moved by its rigidbody.
+		Car = Obj<ObjectBase>("Car", 8, ID.VEHICLE, new Vector3(1.8f, 1.5f, 4));
+		Car.m_canTraverse = Car.m_moveToGround = true;
+		Car.m_onStartSpawnRigidybody = true;
+		Car.m_onRigidbodyLockRotX = Car.m_onRigidbodyLockRotY = Car.m_onRigidbodyLockRotZ = true;
+
+		// Goods of the industries (not in the catalogue, not saved).
 		Crate = Obj<ObjectIndustry>("Crate", 100, ID.NONE, Vector3.one, PackID.NONE, 0, null);
 
 		// The farm: an industry giving a crate when a vehicle passes its pickup point.
@@ -314,6 +320,15 @@ public static class Scenes
 		lamp.AddComponent<Light>();
 		lamp.SetActive(false);
 
+		// The sawmill: an industry giving a crate every few seconds from the start, with no vehicle.
+		Sawmill = Obj<ObjectBase>("Sawmill", 7, ID.BUILDING, new Vector3(4, 3, 4));
+		IndustryBase mill = Sawmill.gameObject.AddComponent<IndustryBase>();
+		mill.m_objToSpawn = Crate as ObjectIndustry;
+		mill.m_spawnStatus = IndustryBase.SpawnStatus.CONSTANTLY;
+		mill.m_spawnOnStart = true;
+		mill.m_spawnPos = Make("SpawnPoint", Sawmill.transform).transform;
+		mill.m_spawnPos.localPosition = new Vector3(0, 0.5f, 3);
+
 		Castle = Obj<ObjectBase>("Castle", 6, ID.BUILDING, new Vector3(5, 6, 5), PackID.PACK_1, 999);
 
 		Wagon = Vehicle("Wagon", 10000, PackID.STANDARD, true);
@@ -326,7 +341,7 @@ public static class Scenes
 		Express.m_VCAmount = 2000;
 
 		Categories = new[] { Category("Trees", Tree), Category("Rocks", Rock), Category("Roads", Road), Category("People", Walker),
-			Category("Buildings", Farm, Castle) };
+			Category("Cars", Car), Category("Buildings", Farm, Sawmill, Castle) };
 	}
 
 	static ListItemContainer Category(string a_name, params ObjectBase[] a_objects)

@@ -478,7 +478,7 @@ public class ConstantObj : MonoBehaviour
 		data["layouts"] = new object[] {layouts};
 		Dictionary<string, object> root = new Dictionary<string, object>();
 		root["data"] = data;
-		File.WriteAllText(GetBuildFolder(true) + "/" + a_build.GetOnlineID() + m_localCacheExt, System.Text.Json.JsonSerializer.Serialize(root));
+		File.WriteAllText(GetBuildFolder(true) + "/" + a_build.GetOnlineID() + m_localCacheExt, MiniJSON.Json.Serialize(root));
 	}
 	#endregion
 
@@ -512,7 +512,7 @@ public class ConstantObj : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A new town opens the builder empty; a saved town is loaded from its file, through the
+	/// A new town opens the builder empty; a saved town is loaded from its file; both through the
 	/// loading scene unless told otherwise.
 	/// </summary>
 	public void LoadCurrentBuild(bool a_isNew, bool a_useLoadingScene = true)
@@ -522,7 +522,7 @@ public class ConstantObj : MonoBehaviour
 		if(a_isNew)
 		{
 			SetLoadFromFile(false);
-			LoadLevel(m_gameSceneName, false);
+			LoadLevel(m_gameSceneName, a_useLoadingScene);
 		}
 		else if(a_useLoadingScene)
 		{
@@ -602,7 +602,7 @@ public class ConstantObj : MonoBehaviour
 
 	public void VoteOnLayoutOnline(int a_onlineID)
 	{
-		if(IsConnectedToInternet() && !HasVotedOnLayout(a_onlineID))
+		if(IsConnectedToInternet())
 		{
 			StartCoroutine(ProcessVoteOnLayoutOnline(a_onlineID));
 		}
@@ -626,14 +626,15 @@ public class ConstantObj : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Searches the server's towns by name; the results go to MainMenu.LoadOnlineLayouts.
+	/// Searches the server's towns by name, at most a_maxResults in a_listing's order; the results
+	/// go to MainMenu.LoadOnlineLayouts.
 	/// </summary>
 	public void SearchLayoutOnline(string a_name, MainMenu.OnlineLayoutListing a_listing, int a_maxResults)
 	{
-		StartCoroutine(ProcessSearchLayoutOnline(a_name));
+		StartCoroutine(ProcessSearchLayoutOnline(a_name, a_listing, a_maxResults));
 	}
 
-	private IEnumerator ProcessSearchLayoutOnline(string a_name)
+	private IEnumerator ProcessSearchLayoutOnline(string a_name, MainMenu.OnlineLayoutListing a_listing, int a_maxResults)
 	{
 		if(MainMenu.Instance)
 		{
@@ -648,7 +649,8 @@ public class ConstantObj : MonoBehaviour
 			yield break;
 		}
 
-		string url = m_appScripts + "layout_search.php?name=" + System.Uri.EscapeDataString(a_name ?? string.Empty);
+		string url = m_appScripts + "layout_search.php?name=" + System.Uri.EscapeDataString(a_name ?? string.Empty)
+			+ "&listing=" + a_listing.ToString().ToLowerInvariant() + "&max=" + a_maxResults;
 		DebugPrint("URL: " + url);
 		WWW www = new WWW(url);
 		yield return www;
@@ -674,10 +676,7 @@ public class ConstantObj : MonoBehaviour
 	/// </summary>
 	public void UploadLayoutFile()
 	{
-		if(m_currentBuild != null && m_currentBuild.DeviceOwnsLayout() && IsConnectedToInternet())
-		{
-			StartCoroutine(ProcessUploadLayoutFile(m_currentBuild));
-		}
+		StartCoroutine(ProcessUploadLayoutFile(m_currentBuild));
 	}
 
 	private IEnumerator ProcessUploadLayoutFile(Build a_build)
@@ -685,11 +684,6 @@ public class ConstantObj : MonoBehaviour
 		bool online = !a_build.IsLocal();
 		string layoutPath = GetCurrentBuildFilename(online);
 		string screenshotPath = ScreenshotUtils.Instance ? ScreenshotUtils.Instance.GetScreenshotLocation(a_build, online) : string.Empty;
-		if(!File.Exists(layoutPath))
-		{
-			ShowUploadResult("Save your Town before uploading it", false);
-			yield break;
-		}
 
 		WWWForm form = new WWWForm();
 		form.AddField("user_id", GetUserID());

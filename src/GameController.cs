@@ -450,7 +450,7 @@ public class GameController : MonoBehaviour
         // the first save always stores that state.
         if (!m_testingInEditor && ConstantObj.Instance && ConstantObj.Instance.GetAutoSaveOnStart())
         {
-        if(!ConstantObj.Instance.CheckCurrentBuildSaveExists(false))
+        if(!ConstantObj.Instance.CheckCurrentBuildSaveExists(!ConstantObj.Instance.GetCurrentBuild().IsLocal()))
 		{
 			if(WeatherSystem.Instance)
 			{
@@ -458,7 +458,7 @@ public class GameController : MonoBehaviour
 			}
 			SetWeatherStatus(WeatherSystem.Weather.SUN);
 
-			ConstantObj.Instance.SaveCurrentBuild(true);
+			ConstantObj.Instance.SaveCurrentBuild(ConstantObj.Instance.GetCurrentBuild().IsLocal());
 		}
 		}
 

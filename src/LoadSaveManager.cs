@@ -41,7 +41,7 @@ public class LoadSaveManager : MonoBehaviour
 	{
 		if( a_gameObject == m_saveBtn.gameObject )
 		{
-			string saveGameName = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+			string saveGameName = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffffff");
 			LevelSerializer.SaveGame(saveGameName);
 			AddSaveGameToList(saveGameName);
 		}

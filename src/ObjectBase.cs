@@ -210,9 +210,13 @@ public class ObjectBase : MonoBehaviour
 		if(PurchaseController.Instance)
 		{
 			if(PurchaseController.Instance.IsPurchased(m_packID) || PurchaseController.Instance.IsObjectUnlocked(m_id))
+			{
 				Unlock ();
+			}
 			else
+			{
 				StartLockProcess();
+			}
 		}
 		
 		Setup();

@@ -431,16 +431,16 @@ public class ServerData : MonoBehaviour
 						if(ConstantObj.Instance.m_debug)
 							print("PurchaseController.Instance.m_productIDUnlockAllDefaultCoins: " + PurchaseController.Instance.m_productIDUnlockAllDefaultCoins);
 						
-						// These free trial amounts use the "more tries" cost keys. The ios and
-						// android sections, which run later, overwrite them with their own keys if
-						// present.
+						// The free trial show amount uses the "more tries" show cost key (the ios and
+						// android sections, which run later, overwrite it with their own key if
+						// present); the "more tries" use cost is the price of more tries.
 						PurchaseController.Instance.m_freeTrialShowObjectsAmount = int.Parse(dictObj["free_trial_more_tries_show_cost"].ToString());
 						if(ConstantObj.Instance.m_debug)
 							print("PurchaseController.Instance.m_freeTrialShowObjectsAmount: " + PurchaseController.Instance.m_freeTrialShowObjectsAmount);
 					
-						PurchaseController.Instance.m_freeTrialUseObjectsAmount = int.Parse(dictObj["free_trial_more_tries_use_cost"].ToString());
+						PurchaseController.Instance.m_productIDMoreTriesUseCost = int.Parse(dictObj["free_trial_more_tries_use_cost"].ToString());
 						if(ConstantObj.Instance.m_debug)
-							print("PurchaseController.Instance.m_freeTrialUseObjectsAmount: " + PurchaseController.Instance.m_freeTrialUseObjectsAmount);
+							print("PurchaseController.Instance.m_productIDMoreTriesUseCost: " + PurchaseController.Instance.m_productIDMoreTriesUseCost);
 					}
 				}
 				

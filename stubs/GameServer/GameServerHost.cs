@@ -102,14 +102,16 @@ public class GameServerHost
 				Answer(a_ctx, 404, "text/plain", Encoding.UTF8.GetBytes("no settings"));
 			return;
 		case "/scripts/layout_listing_best.php":
-			Listing(a_ctx, m_index.towns.OrderByDescending(t => t.votes).ThenByDescending(t => t.id));
+			Listing(a_ctx, Order(m_index.towns, "best"));
 			return;
 		case "/scripts/layout_listing_newest.php":
-			Listing(a_ctx, m_index.towns.OrderByDescending(t => t.id));
+			Listing(a_ctx, Order(m_index.towns, "newest"));
 			return;
 		case "/scripts/layout_search.php":
 			string text = Field(form, "name") ?? string.Empty;
-			Listing(a_ctx, m_index.towns.Where(t => t.name.Contains(text, StringComparison.OrdinalIgnoreCase)).OrderByDescending(t => t.id));
+			IEnumerable<GameServerTown> found = Order(m_index.towns.Where(t => t.name.Contains(text, StringComparison.OrdinalIgnoreCase)), Field(form, "listing"));
+			int max;
+			Listing(a_ctx, int.TryParse(Field(form, "max"), out max) ? found.Take(max) : found);
 			return;
 		case "/scripts/layout_vote.php":
 			int voteId, amount;
@@ -159,6 +161,12 @@ public class GameServerHost
 			}
 		}
 		Text(a_ctx, 404, "not found: " + path);
+	}
+
+	// "best": most votes first; otherwise newest first.
+	static IEnumerable<GameServerTown> Order(IEnumerable<GameServerTown> a_towns, string a_listing)
+	{
+		return a_listing == "best" ? a_towns.OrderByDescending(t => t.votes).ThenByDescending(t => t.id) : a_towns.OrderByDescending(t => t.id);
 	}
 
 	void Listing(HttpListenerContext a_ctx, IEnumerable<GameServerTown> a_towns)

@@ -1,4 +1,4 @@
-// Stand-in for MiniJSON (not rebuilt): Json.Deserialize handed on to System.Text.Json.
+// Stand-in for MiniJSON (not rebuilt): Json.Deserialize and Json.Serialize handed on to System.Text.Json.
 using System.Collections.Generic;
 using System.Text.Json;
 
@@ -19,6 +19,8 @@ namespace MiniJSON
 				return null;
 			}
 		}
+
+		public static string Serialize(object obj) => JsonSerializer.Serialize(obj);
 
 		static object Convert(JsonElement e)
 		{

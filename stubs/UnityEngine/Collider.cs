@@ -87,6 +87,18 @@ namespace UnityEngine
 			}
 			if (axis < 0 || tMin < 0f) return false;
 			t = tMin;
+			if (a_radius > 0f)
+			{
+				// The widened box has square edges, where the sphere would not yet touch: the gap to the box shrinks and grows
+				// along the way, so find its least, then where it first closes.
+				Func<float, float> gap = u => (ClosestPoint(o + d * u) - (o + d * u)).magnitude - a_radius;
+				float least = tMin, hi = tMax;
+				for (int i = 0; i < 60; i++) { float m1 = least + (hi - least) / 3f, m2 = hi - (hi - least) / 3f; if (gap(m1) < gap(m2)) hi = m2; else least = m1; }
+				if (gap(least) > 1e-4f) return false;
+				float from = tMin;
+				for (int i = 0; i < 40; i++) { float m = (from + least) * 0.5f; if (gap(m) > 0f) from = m; else least = m; }
+				t = least;
+			}
 			point = a_radius > 0f ? ClosestPoint(o + d * t) : o + d * t;
 			return true;
 		}

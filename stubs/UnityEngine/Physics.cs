@@ -107,7 +107,7 @@ namespace UnityEngine
 					Send(a, "OnTriggerEnter", b);
 					if (a && b) Send(b, "OnTriggerEnter", a);
 				}
-				else
+				else if (Dynamic(a) || Dynamic(b))
 				{
 					Vector3 point = (a.ClosestPoint(b.bounds.center) + b.ClosestPoint(a.bounds.center)) * 0.5f;
 					Collision toA = Make(b, point), toB = Make(a, point);
@@ -116,6 +116,9 @@ namespace UnityEngine
 				}
 			}
 		}
+
+		// As in Unity: collision messages need a non-kinematic body on one side; trigger messages any body.
+		static bool Dynamic(Collider c) { Rigidbody rb = c.attachedRigidbody; return rb && !rb.isKinematic; }
 
 		static bool DestroyedThisFrame(Collider c)
 		{

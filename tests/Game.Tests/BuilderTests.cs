@@ -10,23 +10,7 @@ using Xunit;
 
 public abstract class BuilderTest : GameTest
 {
-	// A closed loop of four points: (-14, -12), (14, -12), (14, 12), (-14, 12); about 110 meters.
-	protected const string Loop = "click m_btnHeaderTrack|wait 0.2|tap 300 200|tap 724 200|tap 724 568|tap 300 568|click m_btnTrackCloseSpline";
-
 	protected BuilderTest() : base(true) { }
-
-	/// <summary>Menu: a new player, a new town; the builder opens on the track tools (help turned off unless kept).</summary>
-	protected void OpenBuilder(bool a_keepHelp = false)
-	{
-		StartMenu();
-		WaitFor(() => ServerData.Instance.m_serverDataRetrieved);
-		Do("wait 0.5|click m_btnBackBuild|type m_inputFieldPlayerName Alice|click m_btnCreatePlayer|wait 0.3|click m_btnCreate"
-			+ "|type m_inputFieldBuildName Town|click m_btnCreateBuild|wait 2" + (a_keepHelp ? "" : "|click m_btnHelp"));
-		Assert.Equal("Game", Application.loadedLevelName);
-	}
-
-	/// <summary>Runs commands given as one string, '|' between them.</summary>
-	protected string Do(string a_lines) => Run(a_lines.Split('|'));
 
 	/// <summary>With the object controls open: the catalogue's category and item, a tap on the ground.</summary>
 	protected void Place(string a_category, string a_item, int a_x, int a_y) =>
@@ -70,6 +54,10 @@ public class BuilderTests : BuilderTest
 		Assert.Contains(", closed", Show());
 		Do("click m_btnTrackCloseSpline");
 		Assert.Contains(", open", Show());
+		Do("click m_btnTrackDelete|tap 512 150|wait 0.5|tap 296 298|wait 0.5");
+		Assert.Contains("track: 2 points", Show());
+		Do("tap 728 258|wait 0.5");
+		Assert.Contains("track: 0 points", Show()); // a lone point makes no segment and goes too
 	}
 
 	[Fact]
@@ -77,9 +65,9 @@ public class BuilderTests : BuilderTest
 	{
 		OpenBuilder();
 		Do("click m_btnHeaderObjects|click m_btnObjectControlsAdd");
-		Assert.Contains("list m_scrollViewItemsGrid: Trees | Rocks | Roads | People | Buildings", Show());
+		Assert.Contains("list m_scrollViewItemsGrid: Trees | Rocks | Roads | People | Cars | Buildings", Show());
 		Do("row Buildings");
-		Assert.Contains("list m_scrollViewItemsGrid: Farm | Castle [locked 1,500 coins]", Show());
+		Assert.Contains("list m_scrollViewItemsGrid: Farm | Sawmill | Castle [locked 1,500 coins]", Show());
 		Do("row Farm|tap 512 384|wait 0.5|click m_btnObjectControlsRandomScale|click m_btnObjectControlsRandomRotate|click m_btnObjectControlsStack");
 		Place("Rocks", "Rock", 512, 384);
 		Place("Trees", "Tree", 300, 384);
@@ -144,23 +132,29 @@ public class BuilderTests : BuilderTest
 	}
 
 	[Fact]
-	public void Job20_RoadsSnapAndWalkersFollowRoadOrWander()
+	public void Job20_RoadsSnapWalkersWanderAndCarsDriveTheRoads()
 	{
 		OpenBuilder();
 		Do("click m_btnHeaderObjects|click m_btnObjectControlsRandomScale|click m_btnObjectControlsRandomRotate");
 		Place("People", "Walker", 300, 200); // no road yet: it wanders
 		Place("Roads", "Road", 512, 384);
-		Place("Roads", "Road", 600, 400);
-		Do("click m_btnObjectControlsSelect|tap 600 400|wait 0.5|click m_btnObjectControlsMove|drag 600 400 580 384|wait 0.5");
-		Assert.Contains("object Road(Clone) pos (4, 0, 0) rotY 0", Show()); // end to end with the first road
-		Place("People", "Walker", 512, 384);
-		List<Vector3> before = Positions(Show(), "Walker");
-		Do("wait 3");
-		List<Vector3> after = Positions(Show(), "Walker");
-		Assert.NotEqual(before[0], after[0]);
-		Assert.NotEqual(before[1].x, after[1].x);
-		Assert.InRange(after[1].x, -2.5f, 6.5f); // along the two roads
-		Assert.InRange(after[1].z, -0.5f, 0.5f);
+		Place("Roads", "Road", 590, 400);
+		// Grabbed 1.4 meters beside the first road's edge, within the selection's sphere of 2: the road under the pointer moves.
+		Do("click m_btnObjectControlsSelect|tap 562 400|wait 0.5|click m_btnObjectControlsMove|drag 562 400 580 384|wait 0.5");
+		string s = Show();
+		Assert.Contains("object Road(Clone) pos (0, 0, 0) rotY 0", s);
+		Assert.Contains("object Road(Clone) pos (4, 0, 0) rotY 0", s); // end to end with the first road
+		Place("Cars", "Car", 540, 384);
+		Vector3 walker = Positions(Show(), "Walker")[0];
+		List<Vector3> car = new List<Vector3>();
+		for (int i = 0; i < 12; i++)
+		{
+			car.Add(Positions(Do("wait 1|show"), "Car")[0]);
+		}
+		s = Show();
+		Assert.NotEqual(walker, Positions(s, "Walker")[0]);
+		Assert.All(car, p => { Assert.InRange(p.x, -2.5f, 6.5f); Assert.InRange(p.z, -1f, 1f); }); // on the two roads
+		Assert.Contains(car, p => p.x > 3f); // it reached the second road's centre
 	}
 
 	[Fact]
@@ -181,11 +175,17 @@ public class BuilderTests : BuilderTest
 		Assert.Contains("camera MapCamera", Show());
 		Do("click m_btnVehicleCamera|wait 0.3");
 		Assert.Contains("camera VehicleCamera", Show());
-		Do("click m_btnVehicleCamera|wait 0.3|click m_btnVehicleNext|wait 0.3|click m_btnVehicleCrash");
+		Do("click m_btnVehicleSkyCamera|wait 0.3|click m_btnVehicleCamera|wait 0.3"); // the cycle's next, the sky, is shown already
+		Assert.Contains("camera MapCamera", Show());
+		Assert.Equal("icon_camera_map", GameController.Instance.m_btnVehicleCameraIcon.spriteName);
+		Do("click m_btnVehicleCamera|click m_btnVehicleCamera|wait 0.3|click m_btnVehicleNext|wait 0.3|click m_btnVehicleCrash");
 		Assert.Contains("camera SkyCamera", Show());
 		Assert.True(engine.m_followScript.Forward);
 		Assert.False(engine.CanCrash());
-		Do("click m_btnVehicleCrash|slide m_sliderVehicleSpeed 1");
+		Do("slide m_sliderVehicleSpeed 1|wait 12"); // a whole lap through the rock
+		Assert.False(engine.HasCrashed());
+		Assert.Equal(rock, Positions(Show(), "Rock")[0]);
+		Do("click m_btnVehicleCrash");
 		Assert.True(engine.CanCrash());
 		Assert.Matches(@"vehicle Wagon\(Clone\) .* speed 12", Show());
 		WaitFor(() => engine.HasCrashed()); // the rock derails it and is knocked away
@@ -205,7 +205,7 @@ public class BuilderTests : BuilderTest
 		OpenBuilder();
 		Do("click m_btnHeaderObjects|click m_btnObjectControlsAdd|row Buildings|row Castle");
 		string s = Show();
-		Assert.Contains("list m_scrollViewItemsGrid: Farm | Castle [locked 1,500 coins]", s);
+		Assert.Contains("list m_scrollViewItemsGrid: Farm | Sawmill | Castle [locked 1,500 coins]", s);
 		Assert.Contains("label m_labelTryObjectYes: Try it now! 3 free tries remain.", s);
 		Do("click m_btnTryObjectYes|tap 400 384|wait 0.5");
 		Assert.Single(Positions(Show(), "Castle"));
@@ -217,9 +217,16 @@ public class BuilderTests : BuilderTest
 		Assert.Contains("Castle [locked 1,500 coins]", s); // still locked, with its price
 		Do("row Castle|click m_btnTryObjectYes|click m_btnObjectControlsAdd|row Buildings|row Castle|click m_btnTryObjectYes");
 		Do("click m_btnObjectControlsAdd|row Buildings|row Castle");
-		string cost = Regex.Match(Show(), @"label m_labelTryObjectYes: Get more tries for (\d+) coins\.").Groups[1].Value;
+		Assert.Contains("label m_labelTryObjectYes: Get more tries for 300 coins.", Show()); // the server's price
 		Do("click m_btnTryObjectYes");
-		Assert.Contains("notification: You need " + cost + " coins to unlock the ", Show());
+		Assert.Contains("notification: You need 300 coins to unlock the ", Show());
+		int coins = BuyCoins(Purchasable.PackID.VC_PACK_1);
+		Do("click m_btnObjectControlsAdd|row Buildings|row Castle|click m_btnTryObjectYes");
+		s = Show();
+		Assert.Contains("notification: More Tries purchased!", s);
+		Assert.Contains("coins: " + (coins - 300) + "\n", s);
+		Do("row Castle");
+		Assert.Contains("Try it now! 3 free tries remain.", Show());
 		Do("click m_btnObjectControlsAdd|row Buildings|row Castle|click m_btnTryObjectBuy|wait 0.5");
 		s = Show();
 		Assert.Contains("PanelPurchasePack1", s);
@@ -303,12 +310,9 @@ public class BuilderTests : BuilderTest
 		Place("Buildings", "Farm", 660, 384); // its pickup point reaches the track's right side
 		Do("click m_btnHeaderVehicles|row Steam Engine|slide m_sliderVehicleSpeed 1|wait 4");
 		Assert.NotEmpty(Positions(Show(), "Crate"));
-		// A farm set to spawn constantly (an inspector setting of the industry) needs no vehicle.
-		IndustryBase industry = Scenes.Farm.GetComponent<IndustryBase>();
-		industry.m_spawnStatus = IndustryBase.SpawnStatus.CONSTANTLY;
-		industry.m_spawnOnStart = true;
+		// The sawmill spawns constantly from its start: no vehicle needed.
 		Do("click m_btnVehicleDifVehicle|click m_btnHeaderObjects");
-		Place("Buildings", "Farm", 400, 600);
+		Place("Buildings", "Sawmill", 400, 600);
 		Do("wait 2.5");
 		Assert.Contains(Positions(Show(), "Crate"), p => p.z > 14);
 	}

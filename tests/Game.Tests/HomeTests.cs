@@ -96,10 +96,17 @@ public class HomeTests : BuilderTest
 		Assert.Contains("notification: Objects you don't own have been blown up.", s);
 		Assert.Matches(@"object Castle\(Clone\) .* \[blown up\]", s);
 		Assert.Matches(@"object Tree\(Clone\) .*screen \(600, 384\)\n", s); // owned: stays
+		// Buying its pack with coins brings the Castle back.
+		int coins = BuyCoins(Purchasable.PackID.VC_PACK_3);
+		Do("click m_btnVehicleDifVehicle|click m_btnHeaderObjects|click m_btnObjectControlsAdd|row Buildings|row Castle|click m_btnTryObjectBuy|click m_btnBuyWithVC|wait 1.5");
+		s = Show();
+		Assert.Contains("notification: Pack 1 purchased!", s);
+		Assert.Contains("coins: " + (coins - 5000) + "\n", s);
+		Assert.Matches(@"object Castle\(Clone\) .*screen \(400, 384\)\n", s);
 	}
 
 	[Fact]
-	public void Job30_LoadingSceneWaitsItsDelayThenLoadsTheSave()
+	public void Job30_LoadingSceneWaitsItsDelayThenLoadsTheSaveOrOpensTheNewTown()
 	{
 		SaveTownWithCastleAndTree();
 		Do("row Town|click m_btnBuildDisplayPlay|wait 0.3");
@@ -111,6 +118,13 @@ public class HomeTests : BuilderTest
 		Assert.StartsWith("scene: Game", s);
 		Assert.Matches(@"object Castle\(Clone\) pos \(-7\.58, 0, 0\)", s);
 		Assert.Matches(@"object Tree\(Clone\) pos \(5\.95, 0, 0\)", s);
+		Do("click m_btnHeaderHome|click m_btnHomeExit|click m_btnSaveOnExitNo|wait 1|click m_btnCreate|type m_inputFieldBuildName Second|click m_btnCreateBuild|wait 0.3");
+		Assert.StartsWith("scene: Loading", Show()); // a new town goes through it too
+		Do("wait 0.3");
+		s = Show();
+		Assert.StartsWith("scene: Game", s);
+		Assert.Contains("town: Second", s);
+		Assert.DoesNotContain("object ", s);
 	}
 
 	[Fact]
@@ -119,14 +133,15 @@ public class HomeTests : BuilderTest
 		OpenBuilder();
 		Do("click m_btnHeaderObjects");
 		Place("Trees", "Tree", 300, 384);
-		Do("click m_saveBtn");
-		string name = Regex.Match(Show(), @"choice m_saveGameList: .*   of: (.+)\n").Groups[1].Value;
+		Do("click m_saveBtn|click m_saveBtn"); // two snapshots at once
+		string name = Regex.Match(Show(), @"choice m_saveGameList: .*   of: (.+) \| .+\n").Groups[1].Value;
 		Assert.NotEmpty(name);
 		Place("Rocks", "Rock", 600, 384);
 		Do("type m_saveGameList " + name + "|click m_loadBtn|wait 1");
 		string s = Show();
+		Assert.Single(Positions(s, "Tree")); // only the selected one was loaded
 		Assert.Matches(@"object Tree\(Clone\) pos \(-14\.34, 0, 0\)", s);
 		Assert.DoesNotContain("Rock", s);
-		Assert.Contains("of: " + name + "\n", s); // still listed
+		Assert.Contains("of: " + name + " | ", s); // still listed
 	}
 }

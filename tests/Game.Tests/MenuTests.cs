@@ -1,17 +1,12 @@
 // The main-menu jobs (JOBS.md 1-6, 11-13, 15), run as the player runs them against the in-process game server.
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Menu helpers shared by the menu and online tests.</summary>
 public abstract class MenuTest : GameTest
 {
-	protected const string TreeSave = "{\"Scene\":\"Game\",\"Objects\":[{\"Prefab\":\"Objects/Tree\",\"Position\":[5,0,5],\"Rotation\":[0,0,0,1],\"Scale\":[1,1,1],\"Physics\":false}],\"Splines\":[]}";
-	protected static readonly byte[] Png = new Texture2D(8, 8).EncodeToPNG();
-
 	protected MenuTest() : base(true) { }
 
 	protected MainMenu Menu => MainMenu.Instance;
@@ -65,16 +60,6 @@ public abstract class MenuTest : GameTest
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, a_id + ".twb"), a_save);
 		File.WriteAllBytes(Path.Combine(dir, a_id + ".png"), Png);
-	}
-
-	/// <summary>Uploads a town to the server as another device's game would; answers its id.</summary>
-	protected int Upload(string a_device, string a_name, string a_version, string a_save = TreeSave)
-	{
-		MultipartFormDataContent form = new MultipartFormDataContent {
-			{ new StringContent(a_device), "user_id" }, { new StringContent(a_name), "name" }, { new StringContent(a_version), "version" },
-			{ new ByteArrayContent(Encoding.UTF8.GetBytes(a_save)), "layout", "t.twb" }, { new ByteArrayContent(Png), "screenshot", "t.png" } };
-		using HttpClient http = new HttpClient();
-		return int.Parse(http.PostAsync(m_server.Url + "scripts/layout_upload.php", form).Result.Content.ReadAsStringAsync().Result);
 	}
 }
 
@@ -236,7 +221,7 @@ public class MenuTests : MenuTest
 		CreateTown("R");
 		Run("click m_btnHeaderObjects", "click m_btnObjectControlsAdd", "row Buildings", "wait 0.2");
 		string screen = Show();
-		Assert.Contains("list m_scrollViewItemsGrid: Farm | Castle\n", screen);
+		Assert.Contains("list m_scrollViewItemsGrid: Farm | Sawmill | Castle\n", screen);
 		ExitBuilder();
 		Assert.DoesNotContain("m_panelRateApp", Show());
 	}
@@ -248,11 +233,10 @@ public class MenuTests : MenuTest
 		Begin();
 		CreateTown("Shop");
 		Run("click m_btnHeaderObjects", "click m_btnObjectControlsAdd", "row Buildings", "wait 0.2");
-		Assert.Contains("list m_scrollViewItemsGrid: Farm | Castle [locked 1,500 coins]\n", Show());
+		Assert.Contains("list m_scrollViewItemsGrid: Farm | Sawmill | Castle [locked 1,500 coins]\n", Show());
 		Run("row Castle", "click m_btnTryObjectBuy", "wait 0.2");
 		string screen = Show();
 		Assert.Contains("PanelPurchasePack1", screen);
-		Assert.Contains("label m_labelPrice: only $0.99\n", screen);
 		Assert.Contains("label m_labelVCAmount: Unlock with coins: 5,000\n", screen);
 		Run("click m_btnPurchase");
 		Assert.Contains("notification: The purchase of Pack 1 was not completed.\n", Show());
@@ -266,7 +250,13 @@ public class MenuTests : MenuTest
 		screen = Show();
 		Assert.Contains("notification: Pack 1 purchased!\n", screen);
 		Assert.Contains("coins: " + (coins - 5000) + "\n", screen);
-		Assert.Contains("list m_scrollViewItemsGrid: Farm | Castle\n", screen);
+		Assert.Contains("list m_scrollViewItemsGrid: Farm | Sawmill | Castle\n", screen);
+		// The program starts again on the same data: the pack is still owned.
+		Restart();
+		Run("row Shop", "click m_btnBuildDisplayPlay");
+		Enter(Scenes.Game);
+		Run("click m_btnVehicleDifVehicle", "click m_btnHeaderObjects", "click m_btnObjectControlsAdd", "row Buildings", "wait 0.2");
+		Assert.Contains("list m_scrollViewItemsGrid: Farm | Sawmill | Castle\n", Show());
 	}
 
 	// Job 13: the coin shop

@@ -15,6 +15,7 @@ public class OnlineTests : MenuTest
 	{
 		int alpha = Upload("other-device", "Alpha", "1.0");
 		Upload("other-device", "Beta", "1.0");
+		Upload("other-device", "Elm", "1.0");
 		using (HttpClient http = new HttpClient())
 			http.PostAsync(m_server.Url + "scripts/layout_vote.php", new FormUrlEncodedContent(new Dictionary<string, string> { ["id"] = alpha.ToString(), ["votes"] = "5" })).Wait();
 		ServerTown(52, TreeSave);
@@ -22,18 +23,19 @@ public class OnlineTests : MenuTest
 		Begin();
 		WaitFor(() => File.Exists(Data("builds/50.twb")) && File.Exists(Data("builds/52.twb")));
 		Run("click m_btnDrive", "click m_btnBuildOnline");
+		WaitScreen("list m_scrollViewBuildOnlineGrid: Alpha (5 votes) | Elm (0 votes) | Beta (0 votes)\n");
+		Run("type m_inputFieldBuildOnlineSearch A", "click m_btnSearchBuildOnline"); // in the listing's order
 		WaitScreen("list m_scrollViewBuildOnlineGrid: Alpha (5 votes) | Beta (0 votes)\n");
 		Run("click m_btnBuildOnlineListNewest");
-		WaitScreen("list m_scrollViewBuildOnlineGrid: Beta (0 votes) | Alpha (5 votes)\n");
-		Run("type m_inputFieldBuildOnlineSearch LPH", "click m_btnSearchBuildOnline");
-		WaitScreen("list m_scrollViewBuildOnlineGrid: Alpha (5 votes)\n");
+		WaitScreen("list m_scrollViewBuildOnlineGrid: Elm (0 votes) | Beta (0 votes) | Alpha (5 votes)\n");
 
-		Run("click m_btnBuildOnlineDownloaded", "wait 0.2");
-		string screen = Show();
-		Assert.Contains("Spiral (99+ votes)", screen);
-		Assert.Contains("Train_Town_#1 (99+ votes)", screen);
+		Run("click m_btnBuildOnlineDownloaded", "wait 0.2", "click m_btnBuildOnlineDownloaded", "wait 0.2"); // listed anew, not twice
+		string downloaded = @"list m_scrollViewBuildLocalGrid: (Spiral|Train_Town_#1) \(99\+ votes\) \| (?!\1)(Spiral|Train_Town_#1) \(99\+ votes\)\n";
+		Assert.Matches(downloaded, Show());
 		Run("type m_inputFieldBuildLocalSearch train", "click m_btnSearchBuildLocal", "wait 0.2");
 		Assert.Contains("list m_scrollViewBuildLocalGrid: Train_Town_#1 (99+ votes)\n", Show());
+		Run("type m_inputFieldBuildLocalSearch ", "click m_btnSearchBuildLocal", "wait 0.2");
+		Assert.Matches(downloaded, Show());
 
 		Run("offline", "click m_btnBuildOnlineNotDownloaded", "wait 0.5");
 		Assert.DoesNotContain("list m_scrollViewBuildOnlineGrid", Show());
@@ -58,8 +60,9 @@ public class OnlineTests : MenuTest
 		Assert.False(Menu.m_btnBuildDisplayPlay.isEnabled);
 
 		Run("click m_btnCheckNo", "online", "click m_btnBuildDisplayDownload", "click m_btnCheckYes");
-		// After the earlier priority message has gone.
-		WaitScreen("notification: Town download successful\n");
+		WaitFor(() => File.Exists(Data("builds/" + id + ".twb")));
+		Assert.Contains("notification: Application update required to download Town \"Future\"\n", Show()); // a priority notice stays its time
+		WaitScreen("notification: Town download successful\n"); // then the waiting one shows
 		Assert.True(Menu.m_btnBuildDisplayPlay.isEnabled);
 		Assert.True(File.Exists(Data("builds/" + id + ".twb")));
 		Assert.True(File.Exists(Data("screenshots/" + id + ".png")));
@@ -69,9 +72,15 @@ public class OnlineTests : MenuTest
 		WaitScreen("Meadow (0 votes)");
 		Run("click m_btnBuildOnlineDownloaded", "wait 0.2");
 		Assert.Contains("list m_scrollViewBuildLocalGrid: Meadow (0 votes)\n", Show());
-		Run("row Meadow", "click m_btnBuildDisplayPlay");
+		Run("row Meadow"); // its display downloads the screenshot again
+		WaitFor(() => File.Exists(Data("screenshots/" + id + ".png")));
+		byte[] screenshot = File.ReadAllBytes(Data("screenshots/" + id + ".png"));
+		Run("click m_btnBuildDisplayPlay");
 		Enter(Scenes.Game);
 		Assert.Contains("object Tree(Clone) pos (5, 0, 5)", Show());
+		// Playing it writes no local save and keeps the downloaded screenshot.
+		Assert.Equal(new[] { id + ".twb" }, Directory.GetFiles(Data("builds"), "*.twb").Select(Path.GetFileName));
+		Assert.Equal(screenshot, File.ReadAllBytes(Data("screenshots/" + id + ".png")));
 	}
 
 	// Job 9
