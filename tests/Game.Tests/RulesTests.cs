@@ -9,10 +9,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 using PackID = Purchasable.PackID;
 
-public class RulesTests : GameTest
+public class RulesTests : MenuTest
 {
-	public RulesTests() : base(true) { }
-
 	static readonly string[] ViewCastle = { "click m_btnHeaderObjects", "click m_btnObjectControlsAdd", "row Buildings", "row Castle" };
 
 	static ObjectBase[] Placed(string a_name) => Object.FindObjectsOfType(typeof(ObjectBase)).Cast<ObjectBase>().Where(o => o.name == a_name + "(Clone)").ToArray();
@@ -95,11 +93,11 @@ public class RulesTests : GameTest
 	public void ADownloadedTownThisDeviceMadeCanBeUploaded()
 	{
 		int id = Upload("test-device", "Rail Valley", "1.0");
-		StartMenu();
-		Run("wait 0.3", "click m_btnBackBuild", "type m_inputFieldPlayerName Ann", "click m_btnCreatePlayer", "wait 0.3", "click m_btnBuildOnline");
-		WaitFor(() => Show().Contains("Rail Valley (0 votes)"));
+		Begin();
+		Run("click m_btnDrive", "click m_btnBuildOnline");
+		WaitScreen("Rail Valley (0 votes)");
 		Run("row Rail Valley", "click m_btnBuildDisplayDownload", "click m_btnCheckYes");
-		WaitFor(() => File.Exists(ConstantObj.Instance.GetBuildFolder(false) + "/" + id + ".twb"));
+		WaitFor(() => File.Exists(Data("builds/" + id + ".twb")));
 		Assert.True(MainMenu.Instance.m_btnBuildDisplayUpload.isEnabled);
 		Run("click m_btnBuildDisplayUpload", "click m_btnCheckYes");
 		WaitFor(() => m_server.Towns.Count == 2);
