@@ -25,6 +25,8 @@ namespace UnityEngine
 		public static bool Online { get; set; } = true;
 		public static bool QuitRequested { get; set; }
 		public static readonly List<string> Log = new List<string>();
+		/// <summary>Web requests (WWW) not answered yet.</summary>
+		public static int PendingWebRequests => WWW.s_pending;
 		public static event Action<string> SceneLoaded;
 
 		public static void RegisterScene(string name, Action build) => s_scenes[name] = build;

@@ -12,6 +12,7 @@ namespace UnityEngine
 	public class WWW
 	{
 		static readonly HttpClient s_client = new HttpClient();
+		internal static int s_pending;
 		volatile bool m_done;
 		volatile float m_progress;
 		string m_error;
@@ -21,6 +22,7 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
+			System.Threading.Interlocked.Increment(ref s_pending);
 			Task.Run(() => Run(url, form));
 		}
 
@@ -60,6 +62,7 @@ namespace UnityEngine
 				m_error = e.Message;
 			}
 			m_done = true;
+			System.Threading.Interlocked.Decrement(ref s_pending);
 		}
 	}
 

@@ -36,13 +36,15 @@ public abstract class MenuTest : GameTest
 		Enter(Scenes.Menu);
 	}
 
-	/// <summary>Starts the program and lets the first second pass, as a player does before the first click (the start's downloads
-	/// set the current town meanwhile).</summary>
+	/// <summary>Starts the program and lets the first second pass, as a player does before the first click, and the first start's
+	/// downloads come back (they set the current town meanwhile, and leaving the menu would cut them off).</summary>
 	protected void Begin()
 	{
 		StartMenu();
 		WaitFor(() => ServerData.Instance.m_serverDataRetrieved);
 		Run("wait 1");
+		WaitFor(() => Simulation.PendingWebRequests == 0);
+		Run("wait 0.2");
 	}
 
 	/// <summary>Ends the program and starts it again on the same data.</summary>
