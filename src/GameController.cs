@@ -2973,9 +2973,9 @@ public class GameController : MonoBehaviour
 		m_currentPanelStatus = a_status;
 
 		if (m_currentInputStatus != InputStatus.TRACK_MOVE 
-			|| m_currentInputStatus != InputStatus.TRACK_ADD 
-			|| m_currentInputStatus != InputStatus.TRACK_DELETE
-			|| m_currentInputStatus != InputStatus.TRACK_INSERT)
+			&& m_currentInputStatus != InputStatus.TRACK_ADD 
+			&& m_currentInputStatus != InputStatus.TRACK_DELETE
+			&& m_currentInputStatus != InputStatus.TRACK_INSERT)
 		{
 			mSpline.EnableSplineControlPoints(false);
 		}

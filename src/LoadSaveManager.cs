@@ -39,7 +39,7 @@ public class LoadSaveManager : MonoBehaviour
 
 	private void OnClick(GameObject a_gameObject)
 	{
-		if( a_gameObject == m_saveBtn.gameObject )
+		if( m_saveBtn != null && a_gameObject == m_saveBtn.gameObject )
 		{
 			string saveGameName = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffffff");
 			LevelSerializer.SaveGame(saveGameName);

@@ -230,10 +230,11 @@ public class ObjectBase : MonoBehaviour
 			MoveStart();	
 		}
 		
-		// Day/night only drives the light if FindMainLight has already found it by Start. Setup is
-		// asynchronous, so a light found later is never subscribed.
+		// Day/night drives the light found by Start; a light that setup finds later subscribes
+		// there. Removing first keeps it subscribed once.
 		if(m_mainLight && WeatherSystem.Instance)
 		{
+			WeatherSystem.Instance.processDayNight -= ProcessDayNightFunc;
 			WeatherSystem.Instance.processDayNight += ProcessDayNightFunc;
 		}
 			
@@ -610,10 +611,9 @@ public class ObjectBase : MonoBehaviour
                 Vector3 dist = m_gotoPos - transform.position;
 
                 // Stuck escape, option 1: this reflects the offset to the target and scales it by
-                // 10, then jitters it by 5 units. The result is an absolute position, not one
-                // relative to the object. For example, an offset of (1,0,2) gives about
-                // (-10,0,-20) ±5.
-                m_gotoPos = dist * -10f;
+                // 10, then jitters it by 5 units, from the object's own position. For example, an
+                // offset of (1,0,2) gives about the position plus (-10,0,-20) ±5.
+                m_gotoPos = transform.position + dist * -10f;
                 m_gotoPos.x = Random.Range(m_gotoPos.x - 5f, m_gotoPos.x + 5f);
                 m_gotoPos.z = Random.Range(m_gotoPos.z - 5f, m_gotoPos.z + 5f);
             }
@@ -1004,9 +1004,8 @@ public class ObjectBase : MonoBehaviour
                     print("kill c");
                 }
 				
-                // If m_clearChildrenOnSpawn is off while children exist, they are never destroyed,
-                // and this wait never ends.
-                while (transform.childCount > 0)
+                // Children that are kept (m_clearChildrenOnSpawn off) are not waited for.
+                while (m_clearChildrenOnSpawn && transform.childCount > 0)
                 {
                     yield return null;
                 }
@@ -1115,6 +1114,12 @@ public class ObjectBase : MonoBehaviour
 		if (!m_mainLight)
         {
             FindMainLight(this.gameObject);
+
+            if (m_mainLight && WeatherSystem.Instance)
+            {
+                WeatherSystem.Instance.processDayNight -= ProcessDayNightFunc;
+                WeatherSystem.Instance.processDayNight += ProcessDayNightFunc;
+            }
         }
 
         m_isSetup = true;
@@ -1607,7 +1612,7 @@ public class ObjectBase : MonoBehaviour
 				
                 if (SoundManager.Instance)
                 {
-                    SoundManager.Instance.PlayClipAtPoint(m_sFXHitObj, hitPos);
+                    SoundManager.Instance.PlayClipAtPoint(m_sFXDestroyObj, hitPos);
                 }
 
                 // Killing goes through GameController rather than Destroy so the controller can

@@ -670,8 +670,8 @@ public class ObjectVehicle : ObjectBase
 	private void KillChildren(ObjectVehicle a_childVehicle)
 	{
 		bool t_isChild = false;
-		// Walks from the last child back to the given one, destroying each; cars before it remain.
-		for(int i = m_spawnedChildren.Count - 1; i >= 0 ; i--)
+		// Walks from the given child to the last one, destroying each; cars before it remain.
+		for(int i = 0; i < m_spawnedChildren.Count; i++)
 		{
 			ObjectVehicle t_children = m_spawnedChildren[i] as ObjectVehicle;
 			if (t_children)

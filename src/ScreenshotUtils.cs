@@ -66,6 +66,7 @@ public class ScreenshotUtils : MonoBehaviour
 		Destroy (_rt);
 		
 		byte[] bytes = screenShot.EncodeToPNG();
+		Destroy (screenShot);
 		File.WriteAllBytes (filename, bytes);
 
 		a_camera.ResetAspect();

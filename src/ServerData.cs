@@ -227,6 +227,11 @@ public class ServerData : MonoBehaviour
 			if(ConstantObj.Instance.m_debug)
 				print("ProcessGetServerData Load, Results = " + www.text);
 			
+			// A reply that is not a settings object, or a section with a missing key or a value
+			// that does not parse, ends the parse in the catch below: the sections before it stay
+			// applied, nothing counts as retrieved, and the busy flag is still cleared.
+			try
+			{
 			// An empty body skips all parsing but still counts as retrieved further down.
 			if(www.text != string.Empty)
 			{
@@ -730,9 +735,15 @@ public class ServerData : MonoBehaviour
 						Notification.Instance.Show("No data to load...", Notification.NotificationStatus.WARNING, -1.0f, false, true, false);
 			}
 
-			// Set even when the body was empty, so this means a response arrived, not that every
-			// section loaded.
+			// Set even when the body was empty, so this means a response arrived and parsed, not
+			// that every section was present.
 			m_serverDataRetrieved = true;
+			}
+			catch(System.Exception e)
+			{
+				if(ConstantObj.Instance.m_debug)
+					print("ProcessGetServerData parse error: " + e.Message);
+			}
 		}
 	
 		// The busy flag is cleared one frame after the results are applied.
@@ -816,12 +827,11 @@ public class ServerData : MonoBehaviour
 		if(newImage)
 			StartCoroutine(ProcessFacebookNagScreenImage());
 		
-		// The text after the prefix is parsed as an int and cast to InGameURLForwarding. The
-		// substring takes everything after the prefix length, so it assumes the URL begins with
-		// the prefix. For example, "ff_forward=1" gives SHOP.
+		// The text after the prefix, wherever it stands in the URL, is parsed as an int and cast to
+		// InGameURLForwarding. For example, "http://host/page?ff_forward=1" gives SHOP.
 		if(a_url.Contains(m_forwardStrSearch))
 		{
-			string newString = a_url.Substring(m_forwardStrSearch.Length);
+			string newString = a_url.Substring(a_url.IndexOf(m_forwardStrSearch) + m_forwardStrSearch.Length);
 			m_inGameURLForwarding = (InGameURLForwarding)int.Parse(newString);
 		}
 	}
@@ -907,7 +917,7 @@ public class ServerData : MonoBehaviour
 		// Same prefix rule as the Facebook URL: the value after "ff_forward=" is read as a number.
 		if(a_url.Contains(m_forwardStrSearch))
 		{
-			string newString = a_url.Substring(m_forwardStrSearch.Length);
+			string newString = a_url.Substring(a_url.IndexOf(m_forwardStrSearch) + m_forwardStrSearch.Length);
 			m_inGameURLForwarding = (InGameURLForwarding)int.Parse(newString);
 		}
 	}
@@ -997,11 +1007,10 @@ public class ServerData : MonoBehaviour
 		if(newImage)
 			StartCoroutine(ProcessAndroidNagScreenImage());
 		
-		// Same prefix rule: the URL must start with m_forwardStrSearch for the substring to be
-		// only the number.
+		// Same prefix rule as the Facebook URL: the value after "ff_forward=" is read as a number.
 		if(a_url.Contains(m_forwardStrSearch))
 		{
-			string newString = a_url.Substring(m_forwardStrSearch.Length);
+			string newString = a_url.Substring(a_url.IndexOf(m_forwardStrSearch) + m_forwardStrSearch.Length);
 			m_inGameURLForwarding = (InGameURLForwarding)int.Parse(newString);
 		}
 	}

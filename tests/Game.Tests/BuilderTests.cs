@@ -83,6 +83,13 @@ public class BuilderTests : BuilderTest
 		s = Show();
 		Assert.Contains("notification: You need to unlock Castle to use the Picker Tool on it", s);
 		Assert.Equal(GameController.InputStatus.OBJECTS_PICKER, GameController.Instance.GetCurrentInputStatus());
+		// An object that spawns its props beside the children it keeps still finishes its setup.
+		Scenes.Tree.m_objectToSpawn = Scenes.Rock.gameObject;
+		Scenes.Tree.m_objectToSpawnAmount = 1;
+		Scenes.Tree.m_clearChildrenOnSpawn = false;
+		Place("Trees", "Tree", 600, 300);
+		ObjectBase tree = Object.FindObjectsOfType(typeof(ObjectBase)).Cast<ObjectBase>().Single(o => o.transform.Find("Rock(Clone)"));
+		Assert.True(tree.IsSetup());
 	}
 
 	[Fact]
@@ -195,7 +202,17 @@ public class BuilderTests : BuilderTest
 		Assert.NotEqual(rock, Positions(s, "Rock")[0]);
 		Do("wait 10.5");
 		Assert.DoesNotContain("vehicle ", Show()); // removed a while after the crash
-		Do("click m_btnVehicleAdd|row Steam Engine|wait 0.5|click m_btnVehicleDelete|tap 512 384");
+		Do("click m_btnVehicleAdd|row Steam Engine|wait 0.5|slide m_sliderVehicleSpeed 0|wait 0.2");
+		s = Show();
+		Vector3 front = Positions(s, "Steam Engine")[0];
+		List<Vector3> wagons = Positions(s, "Wagon");
+		int first = wagons.IndexOf(wagons.OrderBy(w => (w - front).sqrMagnitude).First());
+		string[] screens = Regex.Matches(s, @"vehicle Wagon\S* .* screen \((\d+, \d+)\)").Select(m => m.Groups[1].Value.Replace(",", "")).ToArray();
+		Do("click m_btnVehicleDelete|tap " + screens[first] + "|wait 0.2");
+		s = Show();
+		Assert.DoesNotContain("vehicle Wagon", s); // the first wagon and the one after it
+		Assert.Single(Positions(s, "Steam Engine"));
+		Do("tap 512 384");
 		Assert.DoesNotContain("vehicle ", Show());
 	}
 

@@ -45,8 +45,7 @@ public class RulesTests : MenuTest
 	[InlineData("android")]
 	public void EachSettingsSectionLandsInTheControllers(string a_section)
 	{
-		string shipped = Path.Combine(Path.GetDirectoryName(typeof(GameServerHost).Assembly.Location), "settings.json");
-		JsonObject section = JsonNode.Parse(File.ReadAllText(shipped))[a_section].DeepClone().AsObject();
+		JsonObject section = JsonNode.Parse(File.ReadAllText(Shipped))[a_section].DeepClone().AsObject();
 		bool coinValues = a_section == "object_coin_values";
 		if (coinValues)
 		{
@@ -62,12 +61,9 @@ public class RulesTests : MenuTest
 			section["lock_object_timer_min"] = 5;
 			section["lock_object_timer_max"] = 6;
 			section["advert_full_frequency"] = 9;
+			section["nag_screen_ad_url"] = "http://127.0.0.1/shop?ff_forward=1";
 		}
-		// A settings server holding only this section.
-		string dir = Path.Combine(m_data, "remote");
-		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, "settings.json"), new JsonObject { [a_section] = section }.ToJsonString());
-		Environment.SetEnvironmentVariable("GAME_SERVER", new Uri(dir + "/").AbsoluteUri);
+		ServeSettings(new JsonObject { [a_section] = section }.ToJsonString()); // only this section
 
 		StartMenu();
 		WaitFor(() => ServerData.Instance.m_serverDataRetrieved);
@@ -84,7 +80,33 @@ public class RulesTests : MenuTest
 			Assert.Equal(new[] { 11, 22, 33, 44 }, new[] { pc.m_productIDVCPack1CoinAmount, pc.m_productIDVCPack2CoinAmount, pc.m_productIDVCPack3CoinAmount, pc.m_productIDVCPack4CoinAmount });
 			Assert.Equal(new[] { 5f, 6f }, new[] { sd.m_lockObjectTimerMin, sd.m_lockObjectTimerMax });
 			Assert.Equal(9, AdvertController.Instance.m_advertFullFrequency);
+			Assert.Equal(ServerData.InGameURLForwarding.SHOP, sd.m_inGameURLForwarding);
 		}
+	}
+
+	[Fact]
+	public void ASettingsReplyThatIsNotAnObjectChangesNothingAndTheNextFetchRuns()
+	{
+		ServeSettings("[]");
+		StartMenu();
+		Run("wait 0.5");
+		Assert.False(ServerData.Instance.m_serverDataRetrieved);
+		Assert.Equal(2000, PurchaseController.Instance.m_productIDVCPack1CoinAmount);
+		ServeSettings(File.ReadAllText(Shipped));
+		ServerData.Instance.m_lastUpdated = DateTime.Now;
+		ServerData.Instance.GetServerData();
+		WaitFor(() => ServerData.Instance.m_serverDataRetrieved);
+	}
+
+	static string Shipped => Path.Combine(Path.GetDirectoryName(typeof(GameServerHost).Assembly.Location), "settings.json");
+
+	/// <summary>The settings server: a folder whose settings file holds a_json.</summary>
+	void ServeSettings(string a_json)
+	{
+		string dir = Path.Combine(m_data, "remote");
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, "settings.json"), a_json);
+		Environment.SetEnvironmentVariable("GAME_SERVER", new Uri(dir + "/").AbsoluteUri);
 	}
 
 	// ---------------------------------------------------------------- online towns
