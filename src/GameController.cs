@@ -255,9 +255,9 @@ public class GameController : MonoBehaviour
 	public UISprite m_btnVehicleCameraIcon;
 	public string[] m_btnVehicleCameraSprites;
 	/// <summary>
-	/// Starts at 2 (Cameras.SKY), matching the sky camera that newly registered vehicles attach to.
+	/// Starts at Cameras.SKY, matching the sky camera that newly registered vehicles attach to.
 	/// </summary>
-	private int m_btnVehicleCameraIndex = 2;
+	private int m_btnVehicleCameraIndex = (int)Cameras.SKY;
 
 	public GameObject m_objectPlaceContrainer;
 	public UIButton m_objectPlaceGotoCategory;
@@ -1397,7 +1397,7 @@ public class GameController : MonoBehaviour
         	return;
         }
 
-		bool activeStatusUpdate = false;
+		bool pauseGame = false;
 
 		if (SoundManager.Instance)
 		{
@@ -1427,7 +1427,7 @@ public class GameController : MonoBehaviour
 		{
 			SetInputStatus(InputStatus.PAUSE);
 			SetFocusForHeaderSprite(a_obj);
-			activeStatusUpdate = true;
+			pauseGame = true;
 		}
 		else if(a_obj == m_btnHeaderCamera.gameObject)
 		{
@@ -1600,8 +1600,7 @@ public class GameController : MonoBehaviour
 		{
 			if (m_selectedObject)
 			{
-				GameObject origObj = m_selectedObject;
-				GameObject obj = Instantiate(origObj) as GameObject;
+				GameObject obj = Instantiate(m_selectedObject) as GameObject;
 
 				if (obj)
 				{
@@ -2025,7 +2024,7 @@ public class GameController : MonoBehaviour
 				if(ConstantObj.Instance.CanPurchase(m_prefabToTryObject.m_VCAmount) == true)
 				{
 					StartCoroutine(UnlockVehicle());
-					HideVehiclePanel(true);
+					HideTryVehiclePanel(true);
 				}
 				else
 				{
@@ -2047,7 +2046,7 @@ public class GameController : MonoBehaviour
 						StatsController.Instance.LogEventWithParameters("Vehicles", dict);
 					}
 
-					HideVehiclePanel(false);
+					HideTryVehiclePanel(false);
 				}
 			}
 		}
@@ -2065,7 +2064,7 @@ public class GameController : MonoBehaviour
 				PurchaseController.Instance.ShowPack(m_prefabToTryObject.m_packID);
 			}
 
-			HideVehiclePanel(false);
+			HideTryVehiclePanel(false);
 		}
 		else if(a_obj == m_btnTryVehicleNo.gameObject)
 		{
@@ -2084,11 +2083,11 @@ public class GameController : MonoBehaviour
 			{
 				if(Notification.Instance.IsShowing())
 				{
-					HideVehiclePanel(false);
+					HideTryVehiclePanel(false);
 				}
 				else
 				{
-					HideVehiclePanel(true);
+					HideTryVehiclePanel(true);
 				}
 			}
 		}
@@ -2172,7 +2171,7 @@ public class GameController : MonoBehaviour
 
 		// Every click except pause resets timeScale to 1, so pressing any other button resumes the
 		// game.
-		if(activeStatusUpdate == true)
+		if(pauseGame == true)
 		{
 			Time.timeScale = 0;
 		}
@@ -2268,7 +2267,7 @@ public class GameController : MonoBehaviour
 		}
 	}
 
-	private void HideVehiclePanel(bool a_hideCoinsPanel = true, float a_delay = 0)
+	private void HideTryVehiclePanel(bool a_hideCoinsPanel = true, float a_delay = 0)
 	{
 		if(a_hideCoinsPanel)
 		{
@@ -2306,7 +2305,7 @@ public class GameController : MonoBehaviour
 
 		if(m_labelTryObjectBuy && PurchaseController.Instance)
 		{
-			m_labelTryObjectBuy.text = "View " + PurchaseController.Instance.GetPackIDName(a_objToTry.m_packID);;
+			m_labelTryObjectBuy.text = "View " + PurchaseController.Instance.GetPackIDName(a_objToTry.m_packID);
 		}		
 		
 		SetObjectTryLabel();
@@ -2329,7 +2328,7 @@ public class GameController : MonoBehaviour
 
 		if(m_labelTryVehicleBuy && PurchaseController.Instance)
 		{
-			m_labelTryVehicleBuy.text = "View " + PurchaseController.Instance.GetPackIDName(a_objToTry.m_packID);;
+			m_labelTryVehicleBuy.text = "View " + PurchaseController.Instance.GetPackIDName(a_objToTry.m_packID);
 		}
 		
 		if(m_panelTryVehicle && m_prefabToTryObject)
@@ -2694,7 +2693,7 @@ public class GameController : MonoBehaviour
 			m_panelVehicleControls.Show();
 		}
 		
-		HideVehiclePanel();
+		HideTryVehiclePanel();
 	}
 
 	public void OpenCamera()
@@ -2803,7 +2802,7 @@ public class GameController : MonoBehaviour
 
 		for (int i = 0; i < a_items.Length; i++)
 		{
-			ListItem item = a_items[i] as ListItemObject;
+			ListItem item = a_items[i];
 			AddItemsToObjectList(item);
 		}
 
@@ -2823,8 +2822,8 @@ public class GameController : MonoBehaviour
 	{
 		while (m_scrollViewItemsGrid.transform.childCount > 0)
 		{
-			Transform childChild = m_scrollViewItemsGrid.transform.GetChild(m_scrollViewItemsGrid.transform.childCount - 1);
-			RemoveItemsFromObjectList(childChild.gameObject);
+			Transform lastChild = m_scrollViewItemsGrid.transform.GetChild(m_scrollViewItemsGrid.transform.childCount - 1);
+			RemoveItemsFromObjectList(lastChild.gameObject);
 		}
 	}
 
@@ -2834,7 +2833,7 @@ public class GameController : MonoBehaviour
 
 		for (int i = 0; i < m_containers.Length; i++)
 		{
-			ListItem item = m_containers[i] as ListItemContainer;
+			ListItem item = m_containers[i];
 			AddItemsToObjectList(item);
 		}
 
@@ -2847,8 +2846,8 @@ public class GameController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Items are moved into the grid and wired to its scroll view. When several are added together,
-	/// the grid is repositioned once at the end by ForceUpdateToObjectList.
+	/// Items are moved into the grid and wired to its scroll view. The grid is repositioned after
+	/// each item unless a_refreshList is false.
 	/// </summary>
 	private void AddItemsToObjectList(ListItem a_item, bool a_refreshList = true)
 	{
@@ -2945,21 +2944,21 @@ public class GameController : MonoBehaviour
 	/// The focus sprite is parented to the target button, so it follows the button when its panel
 	/// animates.
 	/// </summary>
-	private void SetFocusOnObject(UISprite m_focusObj, GameObject a_obj)
+	private void SetFocusOnObject(UISprite a_focusSprite, GameObject a_obj)
 	{
-		if (m_focusObj)
+		if (a_focusSprite)
 		{
 			if (!a_obj)
 			{
-				m_focusObj.gameObject.SetActive(false);
+				a_focusSprite.gameObject.SetActive(false);
 				return;
 			}
 
-			m_focusObj.gameObject.SetActive(true);
-			m_focusObj.transform.position = a_obj.transform.position;
-			m_focusObj.transform.parent = a_obj.transform;
+			a_focusSprite.gameObject.SetActive(true);
+			a_focusSprite.transform.position = a_obj.transform.position;
+			a_focusSprite.transform.parent = a_obj.transform;
 
-			m_focusObj.gameObject.SetActive(true);
+			a_focusSprite.gameObject.SetActive(true);
 		}
 	}
 
@@ -3982,8 +3981,7 @@ public class GameController : MonoBehaviour
         	return;
         }
 
-		PanelStatus status = Instance.m_currentPanelStatus;
-		switch (status)
+		switch (Instance.m_currentPanelStatus)
 		{
 			case PanelStatus.SAVING:
 			{
@@ -4539,7 +4537,6 @@ public class GameController : MonoBehaviour
 							SoundManager.Instance.PlayClipAtPoint(SoundManager.Instance.m_sFXTrackPlace, Vector3.zero, 1.0f, 1.0f, 1);
 							}
 							float tFPos = mSpline.GetNearestPointTF(hit.point);
-							Vector3 posAtT = mSpline.Interpolate(tFPos);
 
 							CurvySplineSegment activeSegment = mSpline.TFToSegment(tFPos);
 
@@ -5167,16 +5164,16 @@ public class GameController : MonoBehaviour
 	{
 		if (m_selectedObject && m_selectedObject == a_object)
 		{
-			ObjectBase lastActiveObj = null;
+			ObjectBase selectedObj = null;
 
 			if (m_selectedObject.GetComponent<ObjectBase>())
 			{
-				lastActiveObj = m_selectedObject.GetComponent<ObjectBase>();
+				selectedObj = m_selectedObject.GetComponent<ObjectBase>();
 			}
 
-			if (lastActiveObj)
+			if (selectedObj)
 			{
-				lastActiveObj.StopVelocity();
+				selectedObj.StopVelocity();
 			}
 
 			return;
