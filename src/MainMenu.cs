@@ -858,66 +858,66 @@ public class MainMenu : MonoBehaviour
 	private void AddPlayerToList(Player a_player)
 	{
 		//generate
-		ListItemPlayer temp = (ListItemPlayer)Instantiate(m_listItemPlayerPrefab);
-		ConstantObj.Instance.AddChild(m_scrollViewPlayerGrid.gameObject, temp.gameObject);
+		ListItemPlayer listItem = (ListItemPlayer)Instantiate(m_listItemPlayerPrefab);
+		ConstantObj.Instance.AddChild(m_scrollViewPlayerGrid.gameObject, listItem.gameObject);
 		
 		//drag scroll view
-		if(temp.GetComponent<UIDragScrollView>())
+		if(listItem.GetComponent<UIDragScrollView>())
 		{
-			temp.GetComponent<UIDragScrollView>().scrollView = m_scrollViewPlayer;
+			listItem.GetComponent<UIDragScrollView>().scrollView = m_scrollViewPlayer;
 		}
 
 		//set
-		temp.m_label.text = a_player.GetName();
-		temp.m_player = a_player;
+		listItem.m_label.text = a_player.GetName();
+		listItem.m_player = a_player;
 	}
 
 	private void AddBuildToList(Build a_build, Build.BuildStatus a_buildStatus)
 	{
 		//generate
-		ListItemBuild temp = (ListItemBuild)Instantiate(m_listItemBuildPrefab);
+		ListItemBuild listItem = (ListItemBuild)Instantiate(m_listItemBuildPrefab);
 		
 		//set
-		temp.m_label.text = a_build.GetName();
-		temp.m_build = a_build;
+		listItem.m_label.text = a_build.GetName();
+		listItem.m_build = a_build;
 		if(a_buildStatus == Build.BuildStatus.LOCAL)
 		{
-			ConstantObj.Instance.AddChild(m_scrollViewBuildGrid.gameObject, temp.gameObject);
+			ConstantObj.Instance.AddChild(m_scrollViewBuildGrid.gameObject, listItem.gameObject);
 
 			//drag scroll view
-			if(temp.GetComponent<UIDragScrollView>())
+			if(listItem.GetComponent<UIDragScrollView>())
 			{
-				temp.GetComponent<UIDragScrollView>().scrollView = m_scrollViewBuild;
+				listItem.GetComponent<UIDragScrollView>().scrollView = m_scrollViewBuild;
 			}
 		}
 		else if(a_buildStatus == Build.BuildStatus.ONLINE)
 		{
 			//drag scroll view
-			ConstantObj.Instance.AddChild(m_scrollViewBuildOnlineGrid.gameObject, temp.gameObject);
+			ConstantObj.Instance.AddChild(m_scrollViewBuildOnlineGrid.gameObject, listItem.gameObject);
 			
 			//drag scroll view
-			if(temp.GetComponent<UIDragScrollView>())
+			if(listItem.GetComponent<UIDragScrollView>())
 			{
-				temp.GetComponent<UIDragScrollView>().scrollView = m_scrollViewBuildOnline;
+				listItem.GetComponent<UIDragScrollView>().scrollView = m_scrollViewBuildOnline;
 			}
 
 			//set up
-			temp.SetupAsOnline();
+			listItem.SetupAsOnline();
 		}
 		else if(a_buildStatus == Build.BuildStatus.ONLINE_LOCAL)
 		{
 			// Downloaded towns join the town list, and the online panel's Downloaded list there.
 			bool onlinePanel = m_menuStatus == MenuStatus.BUILD_ONLINE;
-			ConstantObj.Instance.AddChild((onlinePanel ? m_scrollViewBuildLocalGrid : m_scrollViewBuildGrid).gameObject, temp.gameObject);
+			ConstantObj.Instance.AddChild((onlinePanel ? m_scrollViewBuildLocalGrid : m_scrollViewBuildGrid).gameObject, listItem.gameObject);
 
 			//drag scroll view
-			if(temp.GetComponent<UIDragScrollView>())
+			if(listItem.GetComponent<UIDragScrollView>())
 			{
-				temp.GetComponent<UIDragScrollView>().scrollView = onlinePanel ? m_scrollViewBuildLocal : m_scrollViewBuild;
+				listItem.GetComponent<UIDragScrollView>().scrollView = onlinePanel ? m_scrollViewBuildLocal : m_scrollViewBuild;
 			}
 
 			//set up
-			temp.SetupAsOnlineLocal();
+			listItem.SetupAsOnlineLocal();
 		}
 	}
 	#endregion
@@ -1636,7 +1636,7 @@ public class MainMenu : MonoBehaviour
 		var dict = Json.Deserialize(a_jsonStr) as Dictionary<string, object>;
 		
 		object temp;
-		List<System.Object> layoutArr = new List<System.Object>();
+		List<System.Object> layoutArr;
 		if(dict != null && dict.TryGetValue ("data", out temp))
 		{
 			layoutArr = (List<System.Object>)((Dictionary<string,System.Object>)temp)["layouts"];
@@ -1654,8 +1654,7 @@ public class MainMenu : MonoBehaviour
 				//list
 				for(int i = 0; i < count; i++)
 				{
-					List<System.Object> layoutArrElement = new List<System.Object>();
-					layoutArrElement = (List<System.Object>)((Dictionary<string,System.Object>)layoutArr[0])["layout" + i];
+					List<System.Object> layoutArrElement = (List<System.Object>)((Dictionary<string,System.Object>)layoutArr[0])["layout" + i];
 					if(layoutArrElement.Count > 0)
 					{
 						Dictionary<string,System.Object> layoutInfoElement =
