@@ -183,7 +183,7 @@ public class ObjectBase : MonoBehaviour
 		
 		if(!m_rootObj)
         {
-            m_rootObj = transform.gameObject;
+            m_rootObj = gameObject;
         }
 		
 		if(!m_collider && collider)
@@ -604,9 +604,9 @@ public class ObjectBase : MonoBehaviour
 
         if (a_isStuck && m_moveStatus == MoveStatus.RANDOM)
         {
-            int loopType = Random.Range(0,2);
+            int escapeType = Random.Range(0,2);
 
-            if (loopType == 0)
+            if (escapeType == 0)
             {
                 Vector3 dist = m_gotoPos - transform.position;
 
@@ -778,22 +778,21 @@ public class ObjectBase : MonoBehaviour
 
 				ObjectSnapChild snapObj = m_pathObj.m_snapObjects[objIndex];
 
-				bool snapObjCanBeUsed = false;
+				bool snapObjAlreadyUsed = false;
 
 				for(int j=0; j < m_pathObjStore.Count; j++)
 				{
 					ObjectSnapChild snapObjStore = m_pathObjStore[j] as ObjectSnapChild;
 
-					// snapObjCanBeUsed is true here when the exit was already used, so the name is
-					// inverted. An already-used exit is skipped.
+					// An already-used exit is skipped.
 					if(snapObjStore == snapObj) //same path, try another
 					{
-						snapObjCanBeUsed = true;
+						snapObjAlreadyUsed = true;
 						break;
 					}
 				}
 
-				if(!snapObjCanBeUsed)
+				if(!snapObjAlreadyUsed)
 				{
 					// The exit is marked used even if it leads nowhere, so it is not picked again
 					// in this search.
@@ -1033,9 +1032,7 @@ public class ObjectBase : MonoBehaviour
 
                     obj.transform.parent = transform;
 					
-                    Quaternion rot = m_objectToSpawn.transform.localRotation;
-					
-                    obj.transform.localRotation = rot;
+                    obj.transform.localRotation = m_objectToSpawn.transform.localRotation;
 					
                     obj.transform.localScale = Vector3.one;
 
@@ -1142,7 +1139,7 @@ public class ObjectBase : MonoBehaviour
     {
         if (!m_rootObj)
         {
-            m_rootObj = transform.gameObject;
+            m_rootObj = gameObject;
         }
 
         if (!m_collider && collider)
@@ -1512,12 +1509,12 @@ public class ObjectBase : MonoBehaviour
             {
                 Collider[] colliderHit =
                     Physics.OverlapSphere(m_rootObj.transform.position, m_tryToHitSurroundingObjsRadius,
-                                            (int)GameController.Instance.m_editObjectsLayerMask);
+                                            GameController.Instance.m_editObjectsLayerMask);
 
                 for (int i = 0; i < colliderHit.Length; i++)
                 {
                     ObjectBase hitSurroundingObj = 
-                        colliderHit[i].transform.transform.GetComponent<ObjectBase>();
+                        colliderHit[i].transform.GetComponent<ObjectBase>();
 
                     if(hitSurroundingObj)
                     {
@@ -1808,11 +1805,11 @@ public class ObjectBase : MonoBehaviour
     }
     /// END PHYSICS
 
-    public virtual void OnCollisionEnter(Collision a_obj)
+    public virtual void OnCollisionEnter(Collision a_collision)
     {		
-        if (a_obj.transform.GetComponent<ObjectVehicle>())
+        if (a_collision.transform.GetComponent<ObjectVehicle>())
         {
-            ObjectVehicle vehicle = a_obj.transform.GetComponent<ObjectVehicle>();
+            ObjectVehicle vehicle = a_collision.transform.GetComponent<ObjectVehicle>();
 
             // Vehicles for which CanCrash returns true are ignored here.
             if (vehicle.CanCrash())
@@ -1820,9 +1817,9 @@ public class ObjectBase : MonoBehaviour
                 return;
             }
 
-            if (a_obj.contacts.Length > 0)
+            if (a_collision.contacts.Length > 0)
             {
-                ProcessDestruction(vehicle, a_obj.contacts[0].point);
+                ProcessDestruction(vehicle, a_collision.contacts[0].point);
             }
         }
         else

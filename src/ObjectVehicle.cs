@@ -192,7 +192,7 @@ public class ObjectVehicle : ObjectBase
 
         // Positions are distances along the spline converted to TF; with a start of 0 and a
         // separation of 4 the vehicle is placed 4 units in.
-        float randomStartPos = 0;
+        float startPos = 0;
 
 		for (int cIndex = 0; cIndex < m_childrenPrefabVehicles.Length; cIndex ++)
 		{
@@ -217,7 +217,7 @@ public class ObjectVehicle : ObjectBase
 			{
                 if (!isStartOfScene)
                 {
-                    t_vehicleObj.m_followScript.InitialF = a_spline.DistanceToTF(randomStartPos + m_childrenPrefabVehicles[cIndex].m_childrenVehiclesSeparation);
+                    t_vehicleObj.m_followScript.InitialF = a_spline.DistanceToTF(startPos + m_childrenPrefabVehicles[cIndex].m_childrenVehiclesSeparation);
                 }
 
 				t_vehicleObj.m_followScript.Spline = a_spline;
@@ -238,7 +238,7 @@ public class ObjectVehicle : ObjectBase
 		{
             if (!isStartOfScene)
             {
-                m_followScript.InitialF = a_spline.DistanceToTF(randomStartPos + m_vehiclesSeparation);
+                m_followScript.InitialF = a_spline.DistanceToTF(startPos + m_vehiclesSeparation);
             }
 
 			m_followScript.Spline = a_spline;
@@ -505,7 +505,7 @@ public class ObjectVehicle : ObjectBase
 			{
 				if (a_obj.transform.parent.GetComponent<IndustryBase>())
 				{
-					IndustryBase t_industryObj = a_obj.transform.parent.GetComponent<IndustryBase>() as IndustryBase;
+					IndustryBase t_industryObj = a_obj.transform.parent.GetComponent<IndustryBase>();
 					if (t_industryObj)
 					{
 						t_industryObj.Spawn(true);
@@ -524,23 +524,23 @@ public class ObjectVehicle : ObjectBase
 		}
 	}
 	
-	void OnCollisionEnter(Collision a_obj)
+	void OnCollisionEnter(Collision a_collision)
     {
 		if (m_hasCrashed)
 		{
 			return;
 		}
 		
-		if (m_canCrash == true && a_obj.gameObject != null)
+		if (m_canCrash == true && a_collision.gameObject != null)
 		{
-			if (a_obj.gameObject.tag != "Input" &&
-				a_obj.gameObject.tag != "Ground" &&
-				a_obj.gameObject.tag != "Wall")
+			if (a_collision.gameObject.tag != "Input" &&
+				a_collision.gameObject.tag != "Ground" &&
+				a_collision.gameObject.tag != "Wall")
 			{
-				if (a_obj.transform.GetComponent<ObjectVehicle>())
+				if (a_collision.transform.GetComponent<ObjectVehicle>())
 				{
 					bool t_isChild = false;
-					ObjectVehicle t_vehicleObj = a_obj.transform.GetComponent<ObjectVehicle>() as ObjectVehicle;
+					ObjectVehicle t_vehicleObj = a_collision.transform.GetComponent<ObjectVehicle>();
 					
 					// Cars of the same train never crash into each other: siblings, parent and
 					// child are all skipped.
@@ -579,8 +579,8 @@ public class ObjectVehicle : ObjectBase
 					// Also skips collisions with this vehicle's own spawned children.
 					for(int i = m_spawnedChildren.Count - 1; i >= 0 ; i--)
 					{
-						ObjectVehicle t_children = m_spawnedChildren[i] as ObjectVehicle;
-						if (t_children == t_vehicleObj)
+						ObjectVehicle t_child = m_spawnedChildren[i] as ObjectVehicle;
+						if (t_child == t_vehicleObj)
 						{
 							t_isChild = true;
 							break;
@@ -589,23 +589,23 @@ public class ObjectVehicle : ObjectBase
 					
 					if (t_isChild == false)
 					{	
-						if (a_obj.contacts.Length > 0)
+						if (a_collision.contacts.Length > 0)
                         {
-                            DetermineCollision(t_vehicleObj, a_obj.contacts[0].point);
+                            DetermineCollision(t_vehicleObj, a_collision.contacts[0].point);
                         }
 					}
 				}
-				else if (a_obj.transform.GetComponent<ObjectBase>())
+				else if (a_collision.transform.GetComponent<ObjectBase>())
 				{
-					ObjectBase t_objBase = a_obj.transform.GetComponent<ObjectBase>();
+					ObjectBase t_objBase = a_collision.transform.GetComponent<ObjectBase>();
 
-					if (a_obj.contacts.Length > 0)
+					if (a_collision.contacts.Length > 0)
 					{
-                        DetermineCollision(t_objBase, a_obj.contacts[0].point);
+                        DetermineCollision(t_objBase, a_collision.contacts[0].point);
 
 						if (t_objBase.m_objectID != ObjectBase.ObjectID.MAIN_VEHICLE)
 						{
-							t_objBase.ProcessDestruction(this, a_obj.contacts[0].point);
+							t_objBase.ProcessDestruction(this, a_collision.contacts[0].point);
 						}
 					}
 				}
@@ -655,11 +655,11 @@ public class ObjectVehicle : ObjectBase
 		{
 			for(int i = m_spawnedChildren.Count - 1; i >= 0 ; i--)
 			{
-				ObjectVehicle t_children = m_spawnedChildren[i] as ObjectVehicle;
+				ObjectVehicle t_child = m_spawnedChildren[i] as ObjectVehicle;
 				
-				if (t_children)
+				if (t_child)
 				{
-					t_children.Kill();
+					t_child.Kill();
 				}
 			}
 			
@@ -669,21 +669,21 @@ public class ObjectVehicle : ObjectBase
 	
 	private void KillChildren(ObjectVehicle a_childVehicle)
 	{
-		bool t_isChild = false;
+		bool t_reachedChild = false;
 		// Walks from the given child to the last one, destroying each; cars before it remain.
 		for(int i = 0; i < m_spawnedChildren.Count; i++)
 		{
-			ObjectVehicle t_children = m_spawnedChildren[i] as ObjectVehicle;
-			if (t_children)
+			ObjectVehicle t_child = m_spawnedChildren[i] as ObjectVehicle;
+			if (t_child)
 			{
-				if (t_isChild)
+				if (t_reachedChild)
 				{
-					InstantDestroy(t_children);
+					InstantDestroy(t_child);
 				}
-				else if (t_children == a_childVehicle)
+				else if (t_child == a_childVehicle)
 				{
-					t_isChild = true;
-					InstantDestroy(t_children);
+					t_reachedChild = true;
+					InstantDestroy(t_child);
 				}
 			}
 		}
@@ -806,12 +806,12 @@ public class ObjectVehicle : ObjectBase
 		ChangeVehicleEnginePitch(a_vehicleSpeedPercentage);
 	}
 
-	public void ChangeVehicleEnginePitch(float a_pitch)
+	public void ChangeVehicleEnginePitch(float a_speedPercentage)
 	{
 		if (m_engineAudioSource != null && m_engineAudioSource.clip != null)
 		{
 			// Pitch is the speed percentage times 1.15, so full speed plays at 1.15.
-			m_engineAudioSource.pitch = a_pitch * 1.15f;
+			m_engineAudioSource.pitch = a_speedPercentage * 1.15f;
 		}
 	}
 	
