@@ -381,7 +381,7 @@ public class ServerData : MonoBehaviour
 
 					// Fallback ids start at 10001 and rise by one each time a plain numeric key is
 					// missing.
-					int trainCount = 10001;
+					int fallbackID = 10001;
 					// Runs from 1 to Count - 1, and Count includes the pack and free trial keys.
 					// For example, with keys "1", "2", "10001", "10002" and six other keys (Count
 					// 10), indexes 1 and 2 hit directly, 3 and 4 take 10001 and 10002, and 5 to 9
@@ -401,20 +401,20 @@ public class ServerData : MonoBehaviour
 							tempServerData.m_currency = currency;
 							m_serverDataObjCoinValues.Add(tempServerData);
 						}
-						else if (dictObj.TryGetValue(trainCount.ToString(), out rootObjCoinValues))
+						else if (dictObj.TryGetValue(fallbackID.ToString(), out rootObjCoinValues))
 						{
 							int currency = int.Parse(rootObjCoinValues.ToString());
 							
 							if(ConstantObj.Instance.m_debug)
-								print("ID: " + trainCount + " | currency: " + currency);
+								print("ID: " + fallbackID + " | currency: " + currency);
 							
 							ServerDataVC tempServerData = new ServerDataVC();
-							tempServerData.m_id = trainCount;
+							tempServerData.m_id = fallbackID;
 							tempServerData.m_currency = currency;
 							
 							m_serverDataObjCoinValues.Add(tempServerData);
 							
-							++trainCount;
+							++fallbackID;
 						}
 					}
 					
@@ -767,14 +767,12 @@ public class ServerData : MonoBehaviour
 	
 	public string GetInGameAdImage()
 	{
-		string val = PlayerPrefs.GetString("InGameAdImageImage", string.Empty);
-		return val;
+		return PlayerPrefs.GetString("InGameAdImageImage", string.Empty);
 	}
 	
 	public string GetInGameAdImageURL()
 	{
-		string val = PlayerPrefs.GetString("InGameAdImageURL", string.Empty);
-		return val;
+		return PlayerPrefs.GetString("InGameAdImageURL", string.Empty);
 	}
 	
 	/// <summary>
@@ -831,21 +829,19 @@ public class ServerData : MonoBehaviour
 		// InGameURLForwarding. For example, "http://host/page?ff_forward=1" gives SHOP.
 		if(a_url.Contains(m_forwardStrSearch))
 		{
-			string newString = a_url.Substring(a_url.IndexOf(m_forwardStrSearch) + m_forwardStrSearch.Length);
-			m_inGameURLForwarding = (InGameURLForwarding)int.Parse(newString);
+			string forwardValue = a_url.Substring(a_url.IndexOf(m_forwardStrSearch) + m_forwardStrSearch.Length);
+			m_inGameURLForwarding = (InGameURLForwarding)int.Parse(forwardValue);
 		}
 	}
 	
 	public string GetFacebookNagScreenImage()
 	{
-		string val = PlayerPrefs.GetString("FacebookNagScreenImage", string.Empty);
-		return val;
+		return PlayerPrefs.GetString("FacebookNagScreenImage", string.Empty);
 	}
 	
 	public string GetFacebookNagScreenURL()
 	{
-		string val = PlayerPrefs.GetString("FacebookNagScreenURL", string.Empty);
-		return val;
+		return PlayerPrefs.GetString("FacebookNagScreenURL", string.Empty);
 	}
 	
 	/// <summary>
@@ -917,21 +913,19 @@ public class ServerData : MonoBehaviour
 		// Same prefix rule as the Facebook URL: the value after "ff_forward=" is read as a number.
 		if(a_url.Contains(m_forwardStrSearch))
 		{
-			string newString = a_url.Substring(a_url.IndexOf(m_forwardStrSearch) + m_forwardStrSearch.Length);
-			m_inGameURLForwarding = (InGameURLForwarding)int.Parse(newString);
+			string forwardValue = a_url.Substring(a_url.IndexOf(m_forwardStrSearch) + m_forwardStrSearch.Length);
+			m_inGameURLForwarding = (InGameURLForwarding)int.Parse(forwardValue);
 		}
 	}
 	
 	public string GetiOSNagScreenImage()
 	{
-		string val = PlayerPrefs.GetString("iOSNagScreenImage", string.Empty);
-		return val;
+		return PlayerPrefs.GetString("iOSNagScreenImage", string.Empty);
 	}
 	
 	public string GetiOSNagScreenURL()
 	{
-		string val = PlayerPrefs.GetString("iOSNagScreenURL", string.Empty);
-		return val;
+		return PlayerPrefs.GetString("iOSNagScreenURL", string.Empty);
 	}
 	
 	public bool IsiOSNagScreenNew(string a_nagScreenImage, string a_url)
@@ -1010,21 +1004,19 @@ public class ServerData : MonoBehaviour
 		// Same prefix rule as the Facebook URL: the value after "ff_forward=" is read as a number.
 		if(a_url.Contains(m_forwardStrSearch))
 		{
-			string newString = a_url.Substring(a_url.IndexOf(m_forwardStrSearch) + m_forwardStrSearch.Length);
-			m_inGameURLForwarding = (InGameURLForwarding)int.Parse(newString);
+			string forwardValue = a_url.Substring(a_url.IndexOf(m_forwardStrSearch) + m_forwardStrSearch.Length);
+			m_inGameURLForwarding = (InGameURLForwarding)int.Parse(forwardValue);
 		}
 	}
 	
 	public string GetAndroidNagScreenImage()
 	{
-		string val = PlayerPrefs.GetString("AndroidNagScreenImage", string.Empty);
-		return val;
+		return PlayerPrefs.GetString("AndroidNagScreenImage", string.Empty);
 	}
 	
 	public string GetAndroidNagScreenURL()
 	{
-		string val = PlayerPrefs.GetString("AndroidNagScreenURL", string.Empty);
-		return val;
+		return PlayerPrefs.GetString("AndroidNagScreenURL", string.Empty);
 	}
 	
 	public bool HasSeenAndroidNagScreen(string a_nagScreenImage, string a_url)
