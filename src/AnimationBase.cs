@@ -27,7 +27,7 @@ public class AnimationBase : MonoBehaviour
 	void Awake()
 	{
 		// Falls back to an Animator on this object only when none was assigned in the inspector.
-		if(!(bool)m_animator && (bool)gameObject.GetComponent<Animator>())
+		if(!m_animator && gameObject.GetComponent<Animator>())
 		{
 			m_animator = gameObject.GetComponent<Animator>();
 		}
@@ -35,7 +35,7 @@ public class AnimationBase : MonoBehaviour
 
 	void Start()
 	{
-		if((bool)m_animator)
+		if(m_animator)
 		{
 			// Stops any playback at start so nothing runs before the chosen delay has passed.
 			m_animator.StopPlayback();
@@ -82,11 +82,11 @@ public class AnimationBase : MonoBehaviour
 			}
 
 			//if new anim so reset position so all animations get same result
-			if(m_onAnimChangeResetToOrigin && (bool)transform.parent)
+			if(m_onAnimChangeResetToOrigin && transform.parent)
 			{
 				// Moving to the parent's position first makes each animation start from the same
 				// spot.
-				transform.position = transform.parent.transform.position;
+				transform.position = transform.parent.position;
 			}
 	
 			m_animator.Play(m_animStillStates[m_animStillStateIndexToPlay]);
@@ -119,9 +119,9 @@ public class AnimationBase : MonoBehaviour
 			}
 			
 			//if new anim so reset position so all animations get same result
-			if(m_onAnimChangeResetToOrigin && (bool)transform.parent)
+			if(m_onAnimChangeResetToOrigin && transform.parent)
 			{
-				transform.position = transform.parent.transform.position;
+				transform.position = transform.parent.position;
 			}
 			
 			m_animator.Play(m_animMoveStates[m_animMoveStateIndexToPlay]);

@@ -24,7 +24,7 @@ public class AnimationOldBase : MonoBehaviour
 
 		int randomAnim = Random.Range(0,m_animations.Length);
 		// Plays only when a legacy Animation component is attached; otherwise it does nothing.
-		if((bool)GetComponent<Animation>())
+		if(GetComponent<Animation>())
 		{
 			GetComponent<Animation>().Play(m_animations[randomAnim]);
 		}

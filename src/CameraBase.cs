@@ -72,23 +72,23 @@ public class CameraBase : MonoBehaviour
 		}
 
 		// Axes whose flag is off keep the current position.
-		Vector3 localNewPos =  transform.position;
+		Vector3 finalPos =  transform.position;
 
 		//set which position is changed - if all change then set as is
 		if(m_repositionPosX)
 		{
-			localNewPos.x = newpos.x;
+			finalPos.x = newpos.x;
 		}
 		if(m_repositionPosY)
 		{
-			localNewPos.y = newpos.y;
+			finalPos.y = newpos.y;
 		}
 		if(m_repositionPosZ)
 		{
-			localNewPos.z = newpos.z;
+			finalPos.z = newpos.z;
 		}
 
-		transform.position = localNewPos;
+		transform.position = finalPos;
 	}
 
 	// Update is called once per frame

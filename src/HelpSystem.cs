@@ -97,25 +97,25 @@ public class HelpSystem : MonoBehaviour
 			{
 				if( m_itemsToHelpWith[i].m_itemToHelpWith == a_item )
 				{
-					HelpItem li = m_itemsToHelpWith[i];
+					HelpItem item = m_itemsToHelpWith[i];
 
 					if( m_mainText != null )
 					{
-						m_mainText.text = li.m_text;
+						m_mainText.text = item.m_text;
 					}
 					
 					if( m_mainHeading != null )
 					{
-						m_mainHeading.text = li.m_heading;
+						m_mainHeading.text = item.m_heading;
 					}
 
 					if( m_mainImage != null )
 					{
 						// An empty sprite name hides the image instead of showing a blank sprite.
-						if( li.m_spriteName != string.Empty )
+						if( item.m_spriteName != string.Empty )
 						{
 							m_mainImage.gameObject.SetActive(true);
-							m_mainImage.spriteName = li.m_spriteName;
+							m_mainImage.spriteName = item.m_spriteName;
 						}
 						else
 						{

@@ -78,8 +78,8 @@ public class ListItemVehicle : ListItemObject
 		}
 
 		// A new vehicle instance is created on every selection and handed to the GameController.
-		ObjectVehicle lo = Instantiate(m_prefabToSpawn) as ObjectVehicle;
+		ObjectVehicle vehicle = Instantiate(m_prefabToSpawn) as ObjectVehicle;
 
-		GameController.Instance.RegisterVehicle(lo, true, false);
+		GameController.Instance.RegisterVehicle(vehicle, true, false);
 	}
 }
